@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker subclass that adds nothing to GameEvent.
+/// </summary>
+public class LightingEvent : GameEvent {
+}
