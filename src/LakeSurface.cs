@@ -38,7 +38,7 @@ public class LakeSurface : FloorSurface
 
         if (item is DraggableItem)
         {
-            ((DraggableItem)item).AddToWater(false);
+            ((DraggableItem)item).AddToWater(false, 0.0f, 0.0f);
         }
     }
 

@@ -188,7 +188,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			
 			// Links each scene object to its saved record by uniqueID. Saved records with no
 			// matching live object are ignored here.
-			foreach (DraggableItemData tod in currentSceneData.DraggableObjectsInScene)
+			foreach (TravelObjectData tod in currentSceneData.DraggableObjectsInScene)
 			{
 				if (AllObjectsInScene.ContainsKey(tod.UniqueID))
 				{

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Drag and drop: a low shelf, a table with a plate, an open box, a trash can and a wall hook, and
+/// items of different sizes on the floor.
+/// </summary>
+public static class DragScene {
+    public static void Build(Transform room) {
+        MakeSurface<ShelfSurface>("Shelf", -7.3f, -5.4f, 2.6f, 1.6f);
+        MakeSurface<TabletopSurface>("Table", -3.8f, -2.2f, 3f, 0.6f);
+        MakeSurface<ContainerSurface>("Box", -0.8f, -6.2f, 2f, 1.2f);
+        MakeSurface<TrashCanSurface>("TrashCan", -4.8f, -6.6f, 1.2f, 1.6f);
+        MakeSurface<HookSurface>("Hook", -7.3f, 1.5f, 1f, 1f).hookPosition = new Vector3(-7.3f, 2.4f, 0);
+
+        ParkScene.MakeItem<DraggableItem>("Cup", ParkScene.Floor, -8f, -3f, 0.6f, 0.7f);
+        ParkScene.MakeItem<DraggableItem>("Bag", ParkScene.Floor, -6.2f, -2.6f, 1f, 1.2f).isHangable = true;
+        ParkScene.MakeItem<DraggableItem>("Crate", ParkScene.Floor, 1.5f, -4.7f, 1.6f, 1.2f);
+        ParkScene.MakeItem<DraggableItem>("Apple", ParkScene.Floor, -0.3f, -3.2f, 0.5f, 0.5f).isEdible = true;
+        DraggableItem plate = ParkScene.MakeItem<DraggableItem>("Plate", GameObject.Find("Table").transform, -3.3f, -2.05f, 1.2f, 0.3f);
+        plate.gameObject.AddComponent<StackableSurface>();
+
+        ParkScene.Describers.Add(Describe);
+    }
+
+    /// <summary>
+    /// A surface whose band has its bottom edge at bottomY, drawn just behind what stands on it.
+    /// </summary>
+    public static T MakeSurface<T>(string name, float x, float bottomY, float width, float height) where T : Surface {
+        GameObject go = ParkScene.MakeSprite(name, ParkScene.Surfaces, x, bottomY + height * 0.5f, width, height,
+            Utilities.Instance.LayerOrderForPosition(new Vector3(x, bottomY, 0)) - 1);
+        return go.AddComponent<T>();
+    }
+
+    static string Describe(GameObject go) {
+        Surface surface = go.GetComponent<Surface>();
+        if (surface == null || surface.NumberOfItems() == 0) {
+            return null;
+        }
+        List<string> names = new List<string>();
+        foreach (GeneralItem item in surface.ItemsOnSurface) {
+            names.Add(item ? item.name : "(gone)");
+        }
+        return "holds " + string.Join(" ", names.ToArray());
+    }
+}

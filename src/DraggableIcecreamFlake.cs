@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class DraggableIcecreamFlake : DraggableItem {
+    public float rotationOnIcecream;
+}

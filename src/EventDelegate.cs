@@ -1,0 +1,1 @@
+public delegate void EventDelegate<T>(T e) where T : GameEvent;

@@ -1,0 +1,5 @@
+/// <summary>
+/// Base of everything raised through Events.
+/// </summary>
+public class GameEvent {
+}
