@@ -45,7 +45,7 @@ public static class AudioManager {
         else {
             s.Play();
         }
-        p.Started();
+        p.Played();
     }
 
     public static void FadeClipToVolume(AudioParams p, float targetVolume, float duration, bool stopWhenDone) {

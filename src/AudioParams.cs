@@ -23,7 +23,6 @@ public class AudioParams : MonoBehaviour {
     [HideInInspector]
     public AudioSource source;
 
-    // Made by Create or CreateCopy: removed again once its sound has stopped.
     bool temporary;
 
     public static AudioParams Create(string clipName, Transform parent) {
@@ -62,7 +61,11 @@ public class AudioParams : MonoBehaviour {
         return p;
     }
 
-    public void Started() {
+    /// <summary>
+    /// Called by AudioManager after each play: params made by Create or CreateCopy remove
+    /// themselves, with their source, once their sound has stopped.
+    /// </summary>
+    public void Played() {
         if (temporary) {
             StopCoroutine("RemoveWhenStopped");
             StartCoroutine("RemoveWhenStopped");

@@ -291,6 +291,12 @@ public class DraggableItemAnimations : MonoBehaviour {
     /// sinking item goes on down to the lake bottom before it settles.
     /// </summary>
     void EnterLake(DraggableItem item, LakeSurface lake, float startY) {
+        // The water line becomes the item's child, so the item must be back at its rest scale.
+        if (scale == Scale.up || scale == Scale.restore) {
+            scale = Scale.none;
+            transform.localScale = restScale;
+            scaled = false;
+        }
         float y = transform.position.y;
         item.SetCurrentWaterLevelBasedOnPos(y);
         if (item.IsInTheWater()) {

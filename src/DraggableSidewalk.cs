@@ -1,25 +1,25 @@
 using UnityEngine;
-using Holoville.HOTween;
 
 /// <summary>
-/// The sidewalk view. The button "ToggleSideWalkView" slides it up into the screen and back down
-/// below it; dragging it moves the row of characters sideways, within limits that fit the row, and
-/// the sidewalk tiles wrap around as it moves.
+/// The sidewalk view. The sidewalk lies below the room and goes along with the camera; the button
+/// "ToggleSideWalkView" lowers the camera to show it and raises it back. Dragging the sidewalk
+/// moves its row of characters sideways, within limits that fit the row, and the tiles wrap
+/// around as it moves.
 /// </summary>
 public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
 
     /// <summary>
-    /// What slides and is dragged: the sidewalk's parent unless set.
+    /// What goes along with the camera and is dragged: the sidewalk's parent unless set.
     /// </summary>
     public Transform view;
-    public float hiddenOffsetY = -8f;
-    public float slideTime = 0.5f;
+    public float viewDrop = 3f;
+    public float slideSpeed = 12f;
 
     Sidewalk sidewalk;
     SidewalkCharacterPositioner positioner;
     bool isShown;
-    bool isPlaced;
-    float shownY;
+    float cameraRestY;
+    float offsetX;
     float minX;
     float maxX;
     float lastDragX;
@@ -33,6 +33,8 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
 
     void Start() {
         positioner = (SidewalkCharacterPositioner)FindObjectOfType(typeof(SidewalkCharacterPositioner));
+        cameraRestY = Camera.main.transform.position.y;
+        offsetX = view.position.x - Camera.main.transform.position.x;
         this.SubscribeToEvent<Button.ButtonEvent>(OnToggleSidewalkView);
     }
 
@@ -40,29 +42,23 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
         this.UnsubscribeFromEvent<Button.ButtonEvent>(OnToggleSidewalkView);
     }
 
-    void Update() {
-        // The view is laid out where it shows (CharacterPickerArea.Start), then kept below the
-        // screen until it is opened.
-        if (!isPlaced) {
-            isPlaced = true;
-            shownY = view.localPosition.y;
-            view.localPosition = new Vector3(view.localPosition.x, shownY + hiddenOffsetY, view.localPosition.z);
-        }
+    void LateUpdate() {
+        Transform cam = Camera.main.transform;
+        float targetY = isShown ? cameraRestY - viewDrop : cameraRestY;
+        cam.position = new Vector3(cam.position.x, Mathf.MoveTowards(cam.position.y, targetY, slideSpeed * Time.deltaTime), cam.position.z);
+        view.position = new Vector3(cam.position.x + offsetX, view.position.y, view.position.z);
         sidewalk.UpdateWrapping();
     }
 
     void OnToggleSidewalkView(Button.ButtonEvent e) {
-        if (e.Name != "ToggleSideWalkView") {
-            return;
+        if (e.Name == "ToggleSideWalkView") {
+            isShown = !isShown;
         }
-        isShown = !isShown;
-        float y = isShown ? shownY : shownY + hiddenOffsetY;
-        HOTween.To(view, slideTime, new TweenParms().Prop("localPosition", new Vector3(view.localPosition.x, y, view.localPosition.z)).Ease(EaseType.EaseInOutSine));
     }
 
     /// <summary>
-    /// The view may move sideways as far as it takes to bring either end of the row on screen; the
-    /// current position is brought within the limits when clampNow is set.
+    /// The row may move sideways as far as it takes to bring either end of it on screen; the
+    /// current place is brought within the limits when clampNow is set.
     /// </summary>
     public void UpdateMinAndMaxPositions(bool clampNow) {
         float rowWidth = 0f;
@@ -72,7 +68,7 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
         maxX = Mathf.Max(0f, (rowWidth - RoomDimensions.Instance.CameraWidth) * 0.5f);
         minX = -maxX;
         if (clampNow) {
-            MoveViewTo(view.localPosition.x);
+            offsetX = Mathf.Clamp(offsetX, minX, maxX);
         }
     }
 
@@ -83,7 +79,7 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
 
     public void DragMoved(Vector2 position, float deltaTime, int fingerId) {
         float x = Camera.main.ScreenToWorldPoint(position).x;
-        MoveViewTo(view.localPosition.x + x - lastDragX);
+        offsetX = Mathf.Clamp(offsetX + x - lastDragX, minX, maxX);
         lastDragX = x;
     }
 
@@ -91,9 +87,5 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
     }
 
     public void Tap(Vector2 position, Vector2 startPosition, int fingerId) {
-    }
-
-    void MoveViewTo(float x) {
-        view.localPosition = new Vector3(Mathf.Clamp(x, minX, maxX), view.localPosition.y, view.localPosition.z);
     }
 }

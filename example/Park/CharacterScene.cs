@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Characters: Bo and a baby on the floor, a hat, a banana, a chair, a sofa and a bed, in the part of
+/// Characters: Bo and a baby on the floor, two hats, a banana, a chair, a sofa and a bed, in the part of
 /// the park left of the first view (drag the background to the right to see it). The builders make
 /// every character the same way: feet at the pivot, a body, a head with a blinking face, two arms
 /// with hands, two legs.
@@ -13,6 +13,7 @@ public static class CharacterScene {
         MakeCharacter<DraggableCharacter>("Bo", ParkScene.Floor, -12.9f, -5.3f, 1f);
         MakeCharacter<DraggableBaby>("Baby", ParkScene.Floor, -10.75f, -5f, 0.55f);
         MakeHat("Chef_Hat", ParkScene.Floor, -16.2f, -5.4f);
+        MakeHat("Party_Hat_1", ParkScene.Floor, -14.6f, -5.6f);
         ParkScene.MakeItem<DraggableItem>("Banana", ParkScene.Floor, -19.3f, -4.6f, 0.8f, 0.4f).isEdible = true;
 
         DragScene.MakeSurface<ChairSurface>("Chair", -19.3f, -6.8f, 1.8f, 1.6f).CharacterOffsetY = 0.9f;

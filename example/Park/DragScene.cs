@@ -24,11 +24,13 @@ public static class DragScene {
     }
 
     /// <summary>
-    /// A surface whose band has its bottom edge at bottomY, drawn just behind what stands on it.
+    /// A surface whose band has its bottom edge at bottomY, drawn just behind what stands on it,
+    /// or for a container in front of what is inside it.
     /// </summary>
     public static T MakeSurface<T>(string name, float x, float bottomY, float width, float height) where T : Surface {
+        float orderY = typeof(ContainerSurface).IsAssignableFrom(typeof(T)) ? bottomY : bottomY + height;
         GameObject go = ParkScene.MakeSprite(name, ParkScene.Surfaces, x, bottomY + height * 0.5f, width, height,
-            Utilities.Instance.LayerOrderForPosition(new Vector3(x, bottomY, 0)) - 1);
+            Utilities.Instance.LayerOrderForPosition(new Vector3(x, orderY, 0)) - 1);
         return go.AddComponent<T>();
     }
 

@@ -9,7 +9,7 @@ public static class LightScene {
     public static void Build(Transform room) {
         ParkScene.Make("LightManager", null, 0, 0).AddComponent<LightManager>();
 
-        GameObject sky = ParkScene.MakeSprite("SunAndMoon", null, -3f, 5.5f, 2.4f, 2.4f, ToggleScene.Order(5.5f, 2.4f));
+        GameObject sky = ParkScene.MakeSprite("SunAndMoon", ParkScene.Floor, -3f, 5.5f, 2.4f, 2.4f, ToggleScene.Order(5.5f, 2.4f));
         Sun sun = sky.AddComponent<Sun>();
         sun.sunBody = Body("SunBody", sky.transform);
         sun.moonBody = Body("MoonBody", sky.transform);

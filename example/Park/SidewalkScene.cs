@@ -2,15 +2,15 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The sidewalk view, which goes with the camera: the character picker area with the sidewalk (its
-/// tiles, and the surface characters stand on, at the bottom of the screen when shown), the wall and
-/// the positioner; the button "ToggleSideWalkView" in the top left corner; two characters on the
-/// sidewalk.
+/// The sidewalk below the room: the character picker area with the sidewalk (its tiles, and the
+/// surface characters stand on), the wall between it and the room, and the positioner; the button
+/// "ToggleSideWalkView" in the top left corner of the screen, which lowers the camera onto the
+/// sidewalk; two characters waiting off screen on the sidewalk.
 /// </summary>
 public static class SidewalkScene {
 
     public const float TileWidth = 5.12f;
-    public const float TileHeight = 1.2f;
+    public const float TileHeight = 1.6f;
 
     public static void Build(Transform room) {
         Transform cam = Camera.main.transform;
@@ -20,17 +20,15 @@ public static class SidewalkScene {
                 Sprite.Create("Sidewalk_3", TileWidth, TileHeight));
         }
 
-        // Laid out where it shows; the sidewalk keeps it below the screen until it is opened.
-        GameObject area = new GameObject("CharacterPickerArea");
+        // The sidewalk's lower edge lies 10.5 below the room's middle, under a wall that reaches up
+        // to the room's floor; the wall and the sidewalk are put in place by CharacterPickerArea.
+        GameObject area = ParkScene.Make("CharacterPickerArea", null, cam.position.x, -10.5f + 4.155f);
         area.SetActive(false);
-        area.transform.parent = cam;
-        area.transform.localPosition = new Vector3(0, -3.645f, 10f);
-
         float sidewalkY = -4.155f + TileHeight * 0.5f;
         float width = (RoomDimensions.Instance.Bounds.max.x - RoomDimensions.Instance.Bounds.min.x) * 2f;
-        GameObject sidewalk = ParkScene.MakeSprite("Sidewalk", area.transform, 0, 0, width, TileHeight);
+        GameObject sidewalk = ParkScene.Make("Sidewalk", area.transform, 0, 0);
         sidewalk.transform.localPosition = new Vector3(0, sidewalkY, 0);
-        sidewalk.GetComponent<SpriteRenderer>().sortingOrder = Utilities.Instance.LayerOrderForPosition(new Vector3(0, cam.position.y - 6.6f, 0)) - 1;
+        sidewalk.AddComponent<BoxCollider2D>().size = new Vector2(width, TileHeight);
         sidewalk.AddComponent<Sidewalk>();
         sidewalk.AddComponent<DraggableSidewalk>();
 
@@ -38,7 +36,7 @@ public static class SidewalkScene {
         surface.transform.localPosition = new Vector3(0, sidewalkY, 0);
         surface.AddComponent<SidewalkSurface>().Sidewalk = sidewalk.GetComponent<Sidewalk>();
 
-        GameObject wall = ParkScene.MakeSprite("Wall", area.transform, 0, 0, RoomDimensions.Instance.CameraWidth, 3f);
+        GameObject wall = ParkScene.MakeSprite("Wall", area.transform, 0, 0, RoomDimensions.Instance.CameraWidth, 2.2f);
         Object.Destroy(wall.GetComponent<BoxCollider2D>());
         wall.AddComponent<Wall>();
 
@@ -54,8 +52,8 @@ public static class SidewalkScene {
         button.AddComponent<Button>();
 
         Vector3 feet = surface.transform.position;
-        CharacterScene.MakeCharacter<DraggableCharacter>("Fanna", surface.transform, feet.x - 2f, feet.y, 1f);
-        CharacterScene.MakeCharacter<DraggableCharacter>("Gomez", surface.transform, feet.x + 2f, feet.y, 1f);
+        CharacterScene.MakeCharacter<DraggableCharacter>("Fanna", surface.transform, feet.x - 14f, feet.y, 1f);
+        CharacterScene.MakeCharacter<DraggableCharacter>("Gomez", surface.transform, feet.x + 14f, feet.y, 1f);
 
         ParkScene.Describers.Add(Describe);
     }

@@ -28,7 +28,7 @@ public static class ToggleScene {
         Sound(window, AudioParams.SoundEvents.toggleOff, "WindowClose", false);
         window.AddComponent<TappableItem>();
 
-        GameObject fountain = ParkScene.MakeSprite("Fountain", null, 4.5f, 1.5f, 1.2f, 1.6f, Order(1.5f, 1.6f));
+        GameObject fountain = ParkScene.MakeSprite("Fountain", ParkScene.Floor, 4.5f, 1.5f, 1.2f, 1.6f, Order(1.5f, 1.6f));
         ParkScene.Make("Spray", fountain.transform, 4.5f, 2.5f).AddComponent<ParticleSystem>().Stop();
         fountain.AddComponent<ToggleParticles>();
         Sound(fountain, AudioParams.SoundEvents.toggleOn, "FountainWater", true);
@@ -97,11 +97,12 @@ public static class ToggleScene {
 
     /// <summary>
     /// An object showing a sprite of the toggles sheet (with a loader for it), drawn by where its
-    /// bottom stands. Toggles go on before the item, whose Awake looks them up.
+    /// bottom stands. It stands under the floor, as every saved object has a parent that is saved.
+    /// Toggles go on before the item, whose Awake looks them up.
     /// </summary>
-    public static GameObject SheetSprite(string name, string spriteName, float x, float y) {
+    static GameObject SheetSprite(string name, string spriteName, float x, float y) {
         Sprite sprite = sprites[spriteName];
-        GameObject go = ParkScene.MakeSprite(name, null, x, y, sprite.bounds.size.x, sprite.bounds.size.y, Order(y, sprite.bounds.size.y));
+        GameObject go = ParkScene.MakeSprite(name, ParkScene.Floor, x, y, sprite.bounds.size.x, sprite.bounds.size.y, Order(y, sprite.bounds.size.y));
         go.GetComponent<SpriteRenderer>().sprite = sprite;
         Loader(go);
         return go;
@@ -117,12 +118,11 @@ public static class ToggleScene {
         loader.spriteName = go.GetComponent<SpriteRenderer>().sprite.name;
     }
 
-    public static AudioParams Sound(GameObject item, AudioParams.SoundEvents soundEvent, string clip, bool loop) {
+    static void Sound(GameObject item, AudioParams.SoundEvents soundEvent, string clip, bool loop) {
         AudioParams p = item.AddComponent<AudioParams>();
         p.soundEvent = soundEvent;
         p.clipName = clip;
         p.loop = loop;
-        return p;
     }
 
     static void Radio(string name, string music, float x) {
