@@ -30,7 +30,8 @@ public static class AudioManager {
         }
         s.clip = Resources.Load<AudioClip>(p.clipName);
         if (s.clip == null) {
-            s.clip = AudioClip.Create(p.clipName, 1.0f);
+            // A clip missing from the resources plays as one second of silence.
+            s.clip = AudioClip.Create(p.clipName, 44100, 1, 44100, false, false);
         }
         s.volume = p.volume;
         s.pitch = p.pitch;

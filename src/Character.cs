@@ -111,6 +111,16 @@ public class Character : BaseCharacter {
     }
 
     /// <summary>
+    /// A character that is gone leaves the row on the sidewalk.
+    /// </summary>
+    void OnDestroy() {
+        SidewalkCharacterPositioner positioner = (SidewalkCharacterPositioner)FindObjectOfType(typeof(SidewalkCharacterPositioner));
+        if (positioner != null && positioner.CharactersOnSidewalk.Contains(this)) {
+            positioner.RemoveCharacter(this);
+        }
+    }
+
+    /// <summary>
     /// Walks toward the sidewalk position, and stops there. Only a character standing on the
     /// sidewalk walks.
     /// </summary>

@@ -5,8 +5,10 @@ namespace UnityEngine {
     public sealed class AudioClip : Object {
         public float length { get; private set; }
 
-        /// <summary>Host helper: a silent clip of the given length in seconds.</summary>
-        public static AudioClip Create(string name, float length = 1) { return new AudioClip { name = name, length = length }; }
+        /// <summary>A silent clip of lengthSamples at frequency (Unity 4's form); no samples are kept.</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) {
+            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+        }
     }
 
     public sealed class AudioSource : Behaviour {

@@ -27,7 +27,7 @@ namespace UnityEngine {
         internal static Touch[] touches = new Touch[0];
         internal static double time, levelLoadTime;
         internal static int prefabDepth;
-        static bool inFrame;
+        static bool inFrame, building;
         static string pendingLevel;
         static Dictionary<Tuple<Type, string, int>, MethodInfo> methods = new Dictionary<Tuple<Type, string, int>, MethodInfo>();
 
@@ -47,6 +47,8 @@ namespace UnityEngine {
             Time.deltaTime = deltaTime;
             Time.fixedDeltaTime = deltaTime;
             time += deltaTime;
+            // Objects destroyed between frames (while a scene was built) are gone before any Start.
+            ProcessDestroys();
             foreach (MonoBehaviour mb in Behaviours())
                 if (!mb.started && mb.awoken && mb.enabled && mb.Live) {
                     mb.started = true;
@@ -99,7 +101,7 @@ namespace UnityEngine {
             touches = new Touch[0];
             time = levelLoadTime = 0;
             prefabDepth = 0;
-            inFrame = false;
+            inFrame = building = false;
             pendingLevel = null;
             LastException = null;
             Time.frameCount = 0;
@@ -126,11 +128,22 @@ namespace UnityEngine {
             Application.loadedLevelName = name;
             Application.loadedLevel = sceneNames.IndexOf(name);
             levelLoadTime = time;
-            build();
+            building = true;
+            try {
+                build();
+            } finally {
+                building = false;
+            }
+            // A level asked for while this one was built loads once the build has returned.
+            if (pendingLevel != null && !inFrame) {
+                string level = pendingLevel;
+                pendingLevel = null;
+                LoadScene(level);
+            }
         }
 
         internal static void RequestLevel(string name) {
-            if (inFrame) pendingLevel = name;
+            if (inFrame || building) pendingLevel = name;
             else LoadScene(name);
         }
 
