@@ -12,6 +12,12 @@ public class BedSurface : TabletopSurface {
         taken = true;
     }
 
+    // Whoever was left lying here when the scene was saved is on it again.
+    public override void DoInitialSorting() {
+        base.DoInitialSorting();
+        taken = NumberOfItems() > 0;
+    }
+
     public override void RemoveItemFromSurface(GeneralItem item) {
         base.RemoveItemFromSurface(item);
         taken = false;

@@ -23,6 +23,12 @@ public class ChairSurface : Surface {
         taken = true;
     }
 
+    // Whoever was left sitting here when the scene was saved is on it again.
+    public override void DoInitialSorting() {
+        base.DoInitialSorting();
+        taken = NumberOfItems() > 0;
+    }
+
     public override void RemoveItemFromSurface(GeneralItem item) {
         base.RemoveItemFromSurface(item);
         taken = false;

@@ -185,9 +185,7 @@ public class Character : BaseCharacter {
         foreach (FollowLimb limb in limbs) {
             limb.FreezeAtOriginalRotation();
         }
-        if (draggableCharacter != null) {
-            draggableCharacter.RotateToAngle(90f);
-        }
+        draggableCharacter.RotateToAngle(90f);
         if (turnNow) {
             transform.localEulerAngles = new Vector3(0, 0, 90f);
         }
@@ -226,7 +224,7 @@ public class Character : BaseCharacter {
     /// </summary>
     public void RemoveHat(GameObject hat) {
         Surface wornOn = hat.transform.parent != null ? hat.transform.parent.GetComponent<Surface>() : null;
-        if ((wornOn == head || wornOn is HatSurface) && wornOn != null) {
+        if (wornOn != null && (wornOn == head || wornOn is HatSurface)) {
             wornOn.RemoveItemFromSurface(hat.GetComponent<GeneralItem>());
         }
     }

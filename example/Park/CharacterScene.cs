@@ -130,7 +130,7 @@ public static class CharacterScene {
         hand.AddComponent<CharacterHandSurface>().leftHand = left;
     }
 
-    static string Describe(GameObject go) {
+    internal static string Describe(GameObject go) {
         Character character = go.GetComponent<Character>();
         if (character != null) {
             List<string> parts = new List<string>();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Drinks, recipes, cooking and the cash register, at the left end of the room: a jug of juice and
-/// an empty pop bottle, bread and cheese (a sandwich recipe), an egg and a frying pan that cooks it,
+/// an empty pop bottle (it sinks, and comes out of the lake full of water), bread and cheese (a sandwich recipe), an egg and a frying pan that cooks it,
 /// and a counter with a cash register whose bar code reader beeps at items dragged over it.
 /// </summary>
 public static class DataScene {
@@ -27,6 +27,7 @@ public static class DataScene {
         GameObject cola = ParkScene.MakeItem<DraggableItem>("Cola", ParkScene.Floor, -18f, -3.4f, 0.6f, 0.8f).gameObject;
         AddLoader(cola, "Cola");
         cola.AddComponent<PopDrinkContainerSurface>().numberOfDrinkServings = 0;
+        cola.GetComponent<DraggableItem>().shouldSink = true;
 
         ParkScene.MakeItem<DraggableItem>("Bread", ParkScene.Floor, -16f, -4.5f, 1f, 0.5f).isEdible = true;
         ParkScene.MakeItem<DraggableItem>("Cheese", ParkScene.Floor, -14.8f, -4.5f, 0.6f, 0.4f).isEdible = true;

@@ -56,6 +56,9 @@ public static class SidewalkScene {
         CharacterScene.MakeCharacter<DraggableCharacter>("Gomez", surface.transform, feet.x + 14f, feet.y, 1f);
 
         ParkScene.Describers.Add(Describe);
+        if (!ParkScene.Describers.Contains(CharacterScene.Describe)) {
+            ParkScene.Describers.Add(CharacterScene.Describe);
+        }
     }
 
     static string Describe(GameObject go) {

@@ -1,14 +1,12 @@
 // Replacement for the HOTween tween library: HOTween, TweenParms, Tweener, Sequence and their enums, ticked by the engine's frame loop.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
 namespace Holoville.HOTween {
     public enum EaseType {
-        Linear, EaseInSine, EaseOutSine, EaseInOutSine, EaseInQuad, EaseOutQuad, EaseInOutQuad,
-        EaseInCubic, EaseOutCubic, EaseInOutCubic, EaseInBack, EaseOutBack, EaseOutBounce
+        EaseInSine, EaseInOutSine, EaseOutQuad
     }
 
     public enum LoopType { Restart, Yoyo }
@@ -18,11 +16,6 @@ namespace Holoville.HOTween {
     }
 
     public interface IHOTweenComponent {
-        bool isComplete { get; }
-        bool isPaused { get; }
-        void Play();
-        void Pause();
-        void Kill();
     }
 
     public abstract class ABSTweenComponent : IHOTweenComponent {
@@ -33,16 +26,12 @@ namespace Holoville.HOTween {
         internal bool killed, complete, paused, started, inSequence;
         internal float elapsed, waited;
 
-        public bool isComplete { get { return complete; } }
-        public bool isPaused { get { return paused; } }
-        public float duration { get { return loopDuration; } }
         public float fullDuration { get { return loops < 0 ? float.PositiveInfinity : loopDuration * loops; } }
 
         public virtual void Play() {
             paused = false;
             if (!inSequence && !complete && !killed) HOTween.Add(this);
         }
-        public void Pause() { paused = true; }
         public void Kill() {
             killed = true;
             HOTween.running.Remove(this);
@@ -86,7 +75,6 @@ namespace Holoville.HOTween {
 
         internal virtual void Begin() { }
         internal abstract void Apply(float t);
-        internal virtual bool Targets(object target) { return false; }
     }
 
     public class TweenParms {
@@ -105,10 +93,6 @@ namespace Holoville.HOTween {
             return this;
         }
         public TweenParms Ease(EaseType p_easeType) { ease = p_easeType; return this; }
-        public TweenParms Delay(float p_delay) { delay = p_delay; return this; }
-        public TweenParms Loops(int p_loops) { return Loops(p_loops, LoopType.Restart); }
-        public TweenParms Loops(int p_loops, LoopType p_loopType) { loops = p_loops; loopType = p_loopType; return this; }
-        public TweenParms OnComplete(TweenDelegate.TweenCallback p_function) { onComplete = p_function; return this; }
     }
 
     public class Tweener : ABSTweenComponent {
@@ -128,8 +112,6 @@ namespace Holoville.HOTween {
         }
 
         bool TargetGone { get { return target is UnityEngine.Object && (UnityEngine.Object)target == null; } }
-
-        internal override bool Targets(object t) { return ReferenceEquals(target, t); }
 
         internal override void Begin() {
             if (TargetGone) {
@@ -208,18 +190,6 @@ namespace Holoville.HOTween {
             return loopDuration;
         }
 
-        public float AppendInterval(float p_duration) {
-            loopDuration += p_duration;
-            return loopDuration;
-        }
-
-        public float AppendCallback(TweenDelegate.TweenCallback p_callback) {
-            items.Add(new KeyValuePair<float, object>(loopDuration, p_callback));
-            return loopDuration;
-        }
-
-        internal override bool Targets(object target) { return items.Any(i => i.Value is ABSTweenComponent && ((ABSTweenComponent)i.Value).Targets(target)); }
-
         internal override void Begin() { }
 
         internal override void Apply(float t) {
@@ -252,40 +222,11 @@ namespace Holoville.HOTween {
             return t;
         }
 
-        public static int Kill(object p_target) {
-            ABSTweenComponent[] found = running.Where(t => t.Targets(p_target)).ToArray();
-            foreach (ABSTweenComponent t in found) t.Kill();
-            return found.Length;
-        }
-
-        public static int Kill() {
-            int n = running.Count;
-            foreach (ABSTweenComponent t in running.ToArray()) t.Kill();
-            return n;
-        }
-
-        public static bool IsTweening(object p_target) { return running.Any(t => !t.paused && t.Targets(p_target)); }
-
         internal static float Ease(EaseType e, float t) {
-            const float s = 1.70158f;
             switch (e) {
                 case EaseType.EaseInSine: return 1 - Mathf.Cos(t * Mathf.PI / 2);
-                case EaseType.EaseOutSine: return Mathf.Sin(t * Mathf.PI / 2);
                 case EaseType.EaseInOutSine: return -0.5f * (Mathf.Cos(Mathf.PI * t) - 1);
-                case EaseType.EaseInQuad: return t * t;
                 case EaseType.EaseOutQuad: return -t * (t - 2);
-                case EaseType.EaseInOutQuad: return t < 0.5f ? 2 * t * t : -1 + (4 - 2 * t) * t;
-                case EaseType.EaseInCubic: return t * t * t;
-                case EaseType.EaseOutCubic: t -= 1; return t * t * t + 1;
-                case EaseType.EaseInOutCubic: return t < 0.5f ? 4 * t * t * t : (t - 1) * (2 * t - 2) * (2 * t - 2) + 1;
-                case EaseType.EaseInBack: return t * t * ((s + 1) * t - s);
-                case EaseType.EaseOutBack: t -= 1; return t * t * ((s + 1) * t + s) + 1;
-                case EaseType.EaseOutBounce:
-                    if (t < 1 / 2.75f) return 7.5625f * t * t;
-                    if (t < 2 / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-                    if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-                    t -= 2.625f / 2.75f;
-                    return 7.5625f * t * t + 0.984375f;
                 default: return t;
             }
         }

@@ -14,7 +14,7 @@ namespace UnityEngine {
     public sealed class AudioSource : Behaviour {
         public AudioClip clip;
         public float volume = 1, pitch = 1, minDistance = 1, maxDistance = 500, panLevel = 1;
-        public bool loop, mute, playOnAwake = true;
+        public bool loop, playOnAwake = true;
         public int priority = 128;
 
         [NonSerialized] bool playing;
@@ -27,14 +27,6 @@ namespace UnityEngine {
             }
         }
 
-        public float time {
-            get { return pausedAt >= 0 ? (float)pausedAt : playing ? (float)Math.Max(0, Host.time - start) : 0; }
-            set {
-                if (playing) start = Host.time - value;
-                else pausedAt = value;
-            }
-        }
-
         public void Play() { PlayDelayed(0); }
         public void PlayDelayed(float delay) {
             start = Host.time + delay - (pausedAt >= 0 ? pausedAt : 0);
@@ -44,11 +36,6 @@ namespace UnityEngine {
         public void Stop() {
             playing = false;
             pausedAt = -1;
-        }
-        public void Pause() {
-            if (!isPlaying) return;
-            pausedAt = time;
-            playing = false;
         }
 
         internal override void OnEngineEnable() { if (playOnAwake && clip != null) Play(); }

@@ -16,7 +16,6 @@ namespace UnityEngine {
         internal virtual string GetName() { return m_Name; }
         internal virtual void SetName(string value) { m_Name = value; }
 
-        public int GetInstanceID() { return id; }
         internal Object Copy() {
             Object o = (Object)MemberwiseClone();
             o.id = ++nextId;
@@ -37,15 +36,8 @@ namespace UnityEngine {
             if (!IsNull(obj)) Host.destroyQueue.Add(new KeyValuePair<Object, double>(obj, Host.time + t));
         }
         public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object obj) {
-            GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
-            if (go != null) go.transform.root.gameObject.keep = true;
-        }
 
         public static Object Instantiate(Object original) { return Host.Clone(original, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-            return Host.Clone(original, t => { t.position = position; t.rotation = rotation; });
-        }
         public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original, null); }
 
         public static Object[] FindObjectsOfType(Type type) {
@@ -69,7 +61,6 @@ namespace UnityEngine {
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components) {
             this.name = name;
             hidden = Host.prefabDepth > 0;
@@ -81,7 +72,6 @@ namespace UnityEngine {
 
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
-        public bool activeSelf { get { return m_Active; } }
         public bool activeInHierarchy {
             get { return m_Active && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy); }
         }
@@ -90,8 +80,6 @@ namespace UnityEngine {
         public void SetActive(bool value) {
             if (value != m_Active) Host.ChangeActivation(this, () => m_Active = value);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         internal void Attach(Component c) {
             c.m_GameObject = this;
@@ -118,7 +106,6 @@ namespace UnityEngine {
                 return c.GetType().GetInterfaces().Any(i => i.Name == type);
             });
         }
-        public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c)).ToArray(); }
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -133,13 +120,6 @@ namespace UnityEngine {
             foreach (Transform child in m_Transform.children) child.gameObject.Collect(list, includeInactive);
         }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
-        public T GetComponentInParent<T>() {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent) {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
 
         public static GameObject Find(string name) {
             if (name.Contains("/")) {
@@ -150,9 +130,6 @@ namespace UnityEngine {
             }
             return Host.objects.FirstOrDefault(g => g.Live && g.name == name);
         }
-        public static GameObject FindWithTag(string tag) { return Host.objects.FirstOrDefault(g => g.Live && g.tag == tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.objects.Where(g => g.Live && g.tag == tag).ToArray(); }
     }
 
     public class Component : Object {
@@ -161,23 +138,17 @@ namespace UnityEngine {
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.m_Transform; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
         internal override string GetName() { return m_GameObject == null ? base.GetName() : m_GameObject.name; }
         internal override void SetName(string value) { if (m_GameObject == null) base.SetName(value); else m_GameObject.name = value; }
         internal bool Live { get { return !destroyed && m_GameObject.Live; } }
         internal virtual void OnEngineEnable() { }
         internal virtual void OnEngineDisable() { }
 
-        public bool CompareTag(string t) { return tag == t; }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component {
@@ -198,8 +169,6 @@ namespace UnityEngine {
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && Live; } }
     }
 
     public class MonoBehaviour : Behaviour {
@@ -228,22 +197,9 @@ namespace UnityEngine {
         }
 
         public void StopCoroutine(string methodName) { Stop(c => c.method == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Stop(c => c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { Stop(c => c == routine); }
-        public void StopAllCoroutines() { Stop(c => !c.method.StartsWith("\0")); }
         internal void Stop(Func<Coroutine, bool> which) {
             foreach (Coroutine c in Host.coroutines) if (c.owner == this && which(c)) c.done = true;
         }
-
-        public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time), "\0" + methodName); }
-        IEnumerator InvokeLater(string methodName, float time) {
-            yield return new WaitForSeconds(time);
-            MethodInfo m = Host.FindMethod(GetType(), methodName, 0);
-            if (m != null) m.Invoke(this, null);
-        }
-        public void CancelInvoke() { Stop(c => c.method.StartsWith("\0")); }
-        public void CancelInvoke(string methodName) { Stop(c => c.method == "\0" + methodName); }
-        public bool IsInvoking(string methodName) { return Host.coroutines.Any(c => c.owner == this && !c.done && c.method == "\0" + methodName); }
     }
 
     public class YieldInstruction { }
@@ -252,8 +208,6 @@ namespace UnityEngine {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction {
         internal MonoBehaviour owner;
@@ -293,8 +247,6 @@ namespace UnityEngine {
     public sealed class RequireComponent : Attribute {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -303,14 +255,6 @@ namespace UnityEngine {
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute {
-        public AddComponentMenu(string menuName) { }
-    }
-
     public class UnityException : Exception {
-        public UnityException() { }
-        public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception inner) : base(message, inner) { }
     }
 }

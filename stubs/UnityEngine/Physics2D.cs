@@ -4,27 +4,12 @@ using System.Linq;
 
 namespace UnityEngine {
     public class Collider2D : Behaviour {
-        public bool isTrigger;
-
         internal virtual Vector2[] LocalPoints() { return new Vector2[0]; }
 
         internal Vector2[] WorldPoints() {
             Transform t = transform;
             return LocalPoints().Select(p => (Vector2)t.TransformPoint(p)).ToArray();
         }
-
-        public Bounds bounds {
-            get {
-                Vector2[] pts = WorldPoints();
-                if (pts.Length == 0) return new Bounds(transform.position, Vector3.zero);
-                Bounds b = new Bounds(pts[0], Vector3.zero);
-                foreach (Vector2 p in pts) b.Encapsulate(p);
-                b.center = new Vector3(b.center.x, b.center.y, transform.position.z);
-                return b;
-            }
-        }
-
-        public bool OverlapPoint(Vector2 point) { return Inside(WorldPoints(), point); }
 
         internal static bool Inside(Vector2[] poly, Vector2 p) {
             bool inside = false;
@@ -49,7 +34,6 @@ namespace UnityEngine {
 
         public Vector2 size { get { return m_Size; } set { m_Size = value; } }
         public Vector2 center { get { return m_Offset; } set { m_Offset = value; } }
-        public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
 
         internal override Vector2[] LocalPoints() {
             Vector2 h = m_Size * 0.5f;
@@ -61,9 +45,6 @@ namespace UnityEngine {
         Vector2[] m_Points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
 
         public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = (Vector2[])value.Clone(); } }
-        public int pathCount { get { return 1; } }
-        public Vector2[] GetPath(int index) { return points; }
-        public void SetPath(int index, Vector2[] path) { points = path; }
 
         internal override Vector2[] LocalPoints() { return m_Points; }
     }
@@ -74,8 +55,6 @@ namespace UnityEngine {
         public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
         public float fraction { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D {
@@ -114,18 +93,6 @@ namespace UnityEngine {
                     hits.Add(new RaycastHit2D { collider = c, point = origin + dir * best, normal = normal, distance = best, fraction = float.IsInfinity(distance) ? 0 : best / distance });
             }
             return hits.OrderBy(h => h.distance).ToArray();
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-            return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
-        }
-
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) {
-            return Colliders(layerMask).Where(c => c.OverlapPoint(point)).ToArray();
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) {
-            return OverlapPointAll(point, layerMask).FirstOrDefault();
         }
     }
 }

@@ -1,15 +1,9 @@
 // Stand-in for the Unity engine: rendering data (Camera, Renderer, SpriteRenderer, Sprite, textures, Material, Shader, TextAsset); nothing is drawn.
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine {
     public sealed class Camera : Behaviour {
-        public bool orthographic = true;
         public float orthographicSize = 5;
-        public float depth;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
-        public int cullingMask = -1;
 
         public static Camera main {
             get {
@@ -21,7 +15,6 @@ namespace UnityEngine {
 
         public float pixelWidth { get { return Screen.width; } }
         public float pixelHeight { get { return Screen.height; } }
-        public float aspect { get { return pixelWidth / pixelHeight; } }
 
         float UnitsPerPixel { get { return 2 * orthographicSize / pixelHeight; } }
 
@@ -42,11 +35,8 @@ namespace UnityEngine {
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
-        public Material material { get { return m_Material; } set { m_Material = value; } }
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public int sortingLayerID;
-        public bool isVisible { get { return m_Enabled && Live; } }
 
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
@@ -138,19 +128,12 @@ namespace UnityEngine {
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
         public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
         public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
         public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-        public float GetFloat(string propertyName) { float f; return floats.TryGetValue(propertyName, out f) ? f : 0; }
-
-        public bool HasProperty(string propertyName) {
-            return propertyName == "_Color" || propertyName == "_MainTex" || textures.ContainsKey(propertyName)
-                || colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName);
-        }
     }
 
     public class TextAsset : Object {
@@ -160,7 +143,5 @@ namespace UnityEngine {
         public TextAsset(string text) { m_Text = text; }
 
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(m_Text); } }
-        public override string ToString() { return m_Text; }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine {
             return null;
         }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type systemTypeInstance) {
             Object found = Assets(path).FirstOrDefault(o => systemTypeInstance.IsInstanceOfType(o));
             if (found == null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) found = ReadText(path);
@@ -30,7 +29,6 @@ namespace UnityEngine {
         }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
         public static Object[] LoadAll(string path, Type systemTypeInstance) {
             string folder = path.TrimEnd('/') + "/";
             List<Object> all = Assets(path).ToList();
@@ -50,11 +48,8 @@ namespace UnityEngine {
         static string dataPath_ = Path.Combine(Path.GetTempPath(), "ParkGame");
 
         public static bool isEditor { get; set; }
-        public static bool isPlaying { get { return true; } }
-        public static int targetFrameRate { get; set; }
         public static string loadedLevelName { get; internal set; } = "";
         public static int loadedLevel { get; internal set; }
-        public static int levelCount { get { return Host.sceneNames.Count; } }
 
         public static string persistentDataPath {
             get {
@@ -86,14 +81,12 @@ namespace UnityEngine {
         public static float time { get { return (float)Host.time; } }
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; }
-        public static float timeSinceLevelLoad { get { return (float)(Host.time - Host.levelLoadTime); } }
-        public static float realtimeSinceStartup { get { return (float)Host.time; } }
         public static int frameCount { get; internal set; }
 
         static Time() { fixedDeltaTime = 0.02f; }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public struct Touch {
         public int fingerId { get; set; }
@@ -105,49 +98,24 @@ namespace UnityEngine {
     }
 
     public static class Input {
-        public static Touch[] touches { get { return (Touch[])Host.touches.Clone(); } }
         public static int touchCount { get { return Host.touches.Length; } }
         public static Touch GetTouch(int index) { return Host.touches[index]; }
-        public static bool multiTouchEnabled { get; set; }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
     }
 
     public static class Debug {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Console.Out.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
     }
 
     public sealed class Random {
         static int m_Seed = Environment.TickCount;
         static System.Random rng = new System.Random(m_Seed);
 
-        public static int seed {
-            get { return m_Seed; }
-            set { m_Seed = value; rng = new System.Random(value); }
-        }
-
         public static float value { get { return (float)rng.Next(0, 0x1000001) / 0x1000000; } }
         public static float Range(float min, float max) { return min + (max - min) * value; }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-        public static Vector2 insideUnitCircle {
-            get {
-                float a = Range(0f, 2 * Mathf.PI), r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-            }
-        }
     }
 }
