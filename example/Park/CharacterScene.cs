@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Characters: Bo and a baby on the floor, two hats, a banana, a chair, a sofa and a bed, in the part of
-/// the park left of the first view (drag the background to the right to see it). The builders make
-/// every character the same way: feet at the pivot, a body, a head with a blinking face, two arms
-/// with hands, two legs.
+/// Characters: Bo and a baby on the floor, two hats, a banana, a chair, a sofa and a bed, in the
+/// part of the park left of the first view (drag the background to the right to see it). The
+/// builders make every character the same way: feet at the pivot, a body, a head with a blinking
+/// face, two arms with hands, two legs.
 /// </summary>
 public static class CharacterScene {
 
