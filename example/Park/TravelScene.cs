@@ -57,8 +57,8 @@ public static class TravelScene {
 
     /// <summary>
     /// Gives the scene's objects the ids a scene file sets (characters "Character_" + name, other
-    /// draggable items the scene's name and their own, surfaces, a character's head and hands among
-    /// them, their name) and adds the handler.
+    /// draggable items the scene's name and their own, surfaces their name) and adds the handler.
+    /// Hands get none: a character made from its prefab has no saved hands to hold items by.
     /// </summary>
     public static void AddHandler(string scene) {
         HashSet<string> ids = new HashSet<string>();
@@ -80,7 +80,7 @@ public static class TravelScene {
             }
         }
         foreach (Surface surface in Object.FindObjectsOfType<Surface>()) {
-            if (surface.GetComponent<ItemData>() == null) {
+            if (surface.GetComponent<ItemData>() == null && !(surface is CharacterHandSurface)) {
                 surface.gameObject.AddComponent<ItemData>().uniqueID = Unique(surface.name, ids);
             }
         }
