@@ -22,6 +22,8 @@ public class Character : BaseCharacter {
     CharacterHeadSurface head;
     FollowLimb leftArm;
     FollowLimb rightArm;
+    Vector3 leftHandOnArm;
+    Vector3 rightHandOnArm;
     List<FollowLimb> limbs = new List<FollowLimb>();
     EyeBlink eyeBlink;
     List<SpriteRenderer> parts = new List<SpriteRenderer>();
@@ -82,11 +84,15 @@ public class Character : BaseCharacter {
                 continue;
             }
             limbs.Add(limb);
-            if (leftHand != null && leftHand.transform.IsChildOf(limb.transform)) {
-                leftArm = limb;
-            } else if (rightHand != null && rightHand.transform.IsChildOf(limb.transform)) {
-                rightArm = limb;
-            }
+        }
+        // A hand belongs to the limb nearest to it, and is kept where it is on that arm.
+        leftArm = NearestLimb(leftHand);
+        rightArm = NearestLimb(rightHand);
+        if (leftArm != null) {
+            leftHandOnArm = leftArm.transform.InverseTransformPoint(leftHand.transform.position);
+        }
+        if (rightArm != null) {
+            rightHandOnArm = rightArm.transform.InverseTransformPoint(rightHand.transform.position);
         }
 
         foreach (SpriteRenderer part in GetComponentsInChildren<SpriteRenderer>(true)) {
@@ -103,10 +109,16 @@ public class Character : BaseCharacter {
             SitDown();
         }
 
-        // A character placed on the sidewalk joins it (and takes its place in the row).
+        // A character placed on the sidewalk joins it (and takes its place in the row); while the
+        // view is hidden it waits off screen on the nearer side, as the row does when it closes.
         SidewalkSurface sidewalk = transform.parent != null ? transform.parent.GetComponent<SidewalkSurface>() : null;
         if (sidewalk != null) {
             sidewalk.AddToSurface(draggableCharacter, transform.position.y);
+            if (!Utilities.Instance.SidewalkIsVisible()) {
+                float cameraX = sidewalk.transform.InverseTransformPoint(Camera.main.transform.position).x;
+                float offScreen = RoomDimensions.Instance.ScreenWidthInPixels / RoomDimensions.Instance.PixelsPerUnit * 0.5f + 8f;
+                transform.localPosition = new Vector3(transform.localPosition.x < cameraX ? cameraX - offScreen : cameraX + offScreen, 0, transform.localPosition.z);
+            }
         }
     }
 
@@ -139,6 +151,18 @@ public class Character : BaseCharacter {
             isWalking = false;
             AudioHelper.StopClipWithName("characterWalkFast", transform);
             AudioHelper.StopClipWithName("characterWalkSlow", transform);
+        }
+    }
+
+    /// <summary>
+    /// The hands follow their arms as they swing or reach for an item.
+    /// </summary>
+    void LateUpdate() {
+        if (leftArm != null) {
+            leftHand.transform.position = leftArm.transform.TransformPoint(leftHandOnArm);
+        }
+        if (rightArm != null) {
+            rightHand.transform.position = rightArm.transform.TransformPoint(rightHandOnArm);
         }
     }
 
@@ -274,6 +298,16 @@ public class Character : BaseCharacter {
             t = t.parent;
         }
         return t == transform;
+    }
+
+    FollowLimb NearestLimb(CharacterHandSurface hand) {
+        FollowLimb nearest = null;
+        foreach (FollowLimb limb in limbs) {
+            if (hand != null && (nearest == null || (limb.transform.position - hand.transform.position).sqrMagnitude < (nearest.transform.position - hand.transform.position).sqrMagnitude)) {
+                nearest = limb;
+            }
+        }
+        return nearest;
     }
 
     static GameObject ItemOn(Surface hand) {

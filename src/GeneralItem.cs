@@ -24,6 +24,10 @@ public class GeneralItem : MonoBehaviour {
     }
 
     public virtual void Start() {
+        // A cooked item put back from a save keeps only the flag, so its cooked look is shown again.
+        if (isCooked) {
+            StateChangeRecipeBank.ShowCookedState(gameObject);
+        }
         Events.Instance.AddListener<LightingEvent>(OnLightingChanged);
         OnLightingChanged(new LightingEvent());
     }

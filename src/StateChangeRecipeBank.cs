@@ -23,13 +23,30 @@ public static class StateChangeRecipeBank {
         }
 
         generalItem.isCooked = true;
+        ShowSprite(item, spriteName);
+        return true;
+    }
+
+    /// <summary>
+    /// Shows the sprite of a cooked item's new state again (the first change listed for the
+    /// item), for a cooked item put back from a save, which keeps only that it is cooked.
+    /// </summary>
+    public static void ShowCookedState(GameObject item) {
+        foreach (KeyValuePair<string, string> change in Changes()) {
+            if (change.Key.StartsWith(item.name + "+")) {
+                ShowSprite(item, change.Value);
+                return;
+            }
+        }
+    }
+
+    static void ShowSprite(GameObject item, string spriteName) {
         SpriteTextureLoader loader = item.GetComponent<SpriteTextureLoader>();
         if (loader != null) {
             loader.spritePath = loader.spritePath.Replace(loader.spriteName, string.Empty);
             loader.spriteName = spriteName;
             loader.LoadSprite();
         }
-        return true;
     }
 
     static Dictionary<string, string> Changes() {

@@ -56,8 +56,10 @@ public static class CharacterScene {
         SpriteRenderer body = Part(root.transform, prefix + "_Body", 0, 1.8f * size, 1.4f * size, 1.6f * size, 2, sheet);
         Limb(root.transform, pivots, prefix + "_LeftLeg", -0.35f, 1f, 1f, 1, size, sheet);
         Limb(root.transform, pivots, prefix + "_RightLeg", 0.35f, 1f, 1f, 1, size, sheet);
-        Hand(Limb(root.transform, pivots, prefix + "_LeftArm", -0.9f, 2.5f, 1.2f, 3, size, sheet), prefix + "_LeftHand", true, size);
-        Hand(Limb(root.transform, pivots, prefix + "_RightArm", 0.9f, 2.5f, 1.2f, 3, size, sheet), prefix + "_RightHand", false, size);
+        Limb(root.transform, pivots, prefix + "_LeftArm", -0.9f, 2.5f, 1.2f, 3, size, sheet);
+        Limb(root.transform, pivots, prefix + "_RightArm", 0.9f, 2.5f, 1.2f, 3, size, sheet);
+        Hand(root.transform, prefix + "_LeftHand", -0.9f, true, size);
+        Hand(root.transform, prefix + "_RightHand", 0.9f, false, size);
 
         SpriteRenderer head = Part(root.transform, prefix + "_Head", 0, 3.1f * size, 1.4f * size, 1.1f * size, 4, sheet);
         head.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1.4f, 1.1f) * size;
@@ -120,12 +122,13 @@ public static class CharacterScene {
     }
 
     /// <summary>
-    /// A hand at the lower end of an arm (arms are 1.2 long).
+    /// A hand at the lower end of the arm at x (arms hang from 2.5 and are 1.2 long). Hands are
+    /// children of the character, as a scene file has them, and Character keeps them at their arms.
     /// </summary>
-    static void Hand(FollowLimb arm, string name, bool left, float size) {
+    static void Hand(Transform root, string name, float x, bool left, float size) {
         GameObject hand = new GameObject(name);
-        hand.transform.parent = arm.transform;
-        hand.transform.localPosition = new Vector3(0, -0.6f * size, 0);
+        hand.transform.parent = root;
+        hand.transform.localPosition = new Vector3(x, 1.3f, 0) * size;
         hand.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f) * size;
         hand.AddComponent<CharacterHandSurface>().leftHand = left;
     }

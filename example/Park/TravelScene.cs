@@ -2,9 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Remembering scenes: the second scene "Store", the prefabs that recreate characters and their
-/// hats in another scene, and in each scene the save data a scene file carries (the ItemData of its
-/// objects) and a TravelObjectsHandler, added last so that it finds every object.
+/// Remembering scenes: the second scene "Store", the prefabs that recreate characters, their hats
+/// and the banana (which a character may carry) in another scene, and in each scene the save data
+/// a scene file carries (the ItemData of its objects) and a TravelObjectsHandler, added last so
+/// that it finds every object.
 /// </summary>
 public static class TravelScene {
     public const string Store = "Store";
@@ -22,6 +23,11 @@ public static class TravelScene {
                 Host.CreatePrefab("Prefabs/Characters/" + character, go => CharacterScene.BuildCharacter<DraggableCharacter>(go, 1f));
             }
         }
+        Host.CreatePrefab("Prefabs/Items/Banana", go => {
+            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create("Banana", 0.8f, 0.4f);
+            go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.4f);
+            go.AddComponent<DraggableItem>().isEdible = true;
+        });
         foreach (string name in Hats) {
             string hat = name;
             Host.CreatePrefab("Prefabs/Accessories/" + hat, go => {
@@ -57,8 +63,8 @@ public static class TravelScene {
 
     /// <summary>
     /// Gives the scene's objects the ids a scene file sets (characters "Character_" + name, other
-    /// draggable items the scene's name and their own, surfaces their name) and adds the handler.
-    /// Hands get none: a character made from its prefab has no saved hands to hold items by.
+    /// draggable items the scene's name and their own, surfaces, a character's head and hands among
+    /// them, their name) and adds the handler.
     /// </summary>
     public static void AddHandler(string scene) {
         HashSet<string> ids = new HashSet<string>();
@@ -80,7 +86,7 @@ public static class TravelScene {
             }
         }
         foreach (Surface surface in Object.FindObjectsOfType<Surface>()) {
-            if (surface.GetComponent<ItemData>() == null && !(surface is CharacterHandSurface)) {
+            if (surface.GetComponent<ItemData>() == null) {
                 surface.gameObject.AddComponent<ItemData>().uniqueID = Unique(surface.name, ids);
             }
         }

@@ -57,6 +57,9 @@ public class DataTests {
 
         Assert.True(egg.isCooked);
         Assert.Equal("Egg_Fried", SpriteName(egg));
+        egg.GetComponent<SpriteRenderer>().sprite = null;
+        StateChangeRecipeBank.ShowCookedState(egg.gameObject);
+        Assert.Equal("Egg_Fried", SpriteName(egg));
         Assert.Null(Host.LastException);
     }
 

@@ -80,6 +80,7 @@ public class TravelTests {
         Go(TravelScene.Store);
         DraggableItem fanna = DragTests.Find<DraggableItem>("Fanna");
         Assert.Equal("SidewalkSurface", fanna.transform.parent.name);
+        Assert.True(Mathf.Abs(fanna.transform.position.x - Camera.main.transform.position.x) > 18f, "waits off screen");
 
         DragTests.Drag(fanna, new Vector3(0, -4f, 0));
         Assert.Equal(ParkScene.Floor, fanna.transform.parent);
