@@ -1,11 +1,12 @@
 // Stand-in for the Unity engine: Host, the driver for the host's part (frame loop, scenes, resources, touches).
 // Host is not Unity API: the program or test that plays the engine's part calls it.
 //
-// - RunFrame(dt): Start for components not yet started, FixedUpdate, Update, coroutines, the FrameUpdate
-//   event (tweens), LateUpdate, the destroys that are due, then a LoadLevel asked for during the frame.
-// - RegisterScene(name, build): Application.LoadLevel(name) destroys every scene object (not prefabs, not
-//   DontDestroyOnLoad ones) and runs build; AddComponent runs Awake at once as usual, Start follows on the
-//   next frame. LoadLevel asked for during a frame happens at the end of that frame, otherwise at once.
+// - RunFrame(dt): the destroys asked for between frames, Start for components not yet started,
+//   FixedUpdate, Update, coroutines, the FrameUpdate event (tweens), LateUpdate, the destroys that are
+//   due, then a LoadLevel asked for during the frame.
+// - RegisterScene(name, build): Application.LoadLevel(name) destroys every scene object (not prefabs)
+//   and runs build; AddComponent runs Awake at once as usual, Start follows on the next frame.
+//   LoadLevel asked for during a frame or a build happens once that is over, otherwise at once.
 // - Prefabs: GameObjects created inside CreatePrefab(path, build) (or handed to SetResource) are hidden:
 //   no life cycle, not found by Find/FindObjectsOfType/raycasts, not listed, kept across LoadLevel.
 //   Instantiate of one gives a live scene object.
@@ -124,7 +125,7 @@ namespace UnityEngine {
                 return;
             }
             foreach (GameObject g in objects.ToArray())
-                if (!g.destroyed && !g.hidden && !g.keep && g.transform.m_Parent == null) DestroyNow(g);
+                if (!g.destroyed && !g.hidden && g.transform.m_Parent == null) DestroyNow(g);
             Application.loadedLevelName = name;
             Application.loadedLevel = sceneNames.IndexOf(name);
             levelLoadTime = time;

@@ -56,7 +56,7 @@ namespace UnityEngine {
     public sealed class GameObject : Object {
         internal List<Component> components = new List<Component>();
         internal Transform m_Transform;
-        internal bool m_Active = true, hidden, keep;
+        internal bool m_Active = true, hidden;
 
         public string tag = "Untagged";
         public int layer;
