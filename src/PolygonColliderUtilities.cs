@@ -18,30 +18,22 @@ public class PolygonColliderUtilities {
     }
 
     public float TopEdge(PolygonCollider2D c) {
-        float edge = float.MinValue;
-        foreach (Vector2 p in Points(c)) edge = Mathf.Max(edge, p.y);
-        return edge;
+        return Furthest(c, 0, 1).y;
     }
 
     public float BottomEdge(PolygonCollider2D c) {
-        float edge = float.MaxValue;
-        foreach (Vector2 p in Points(c)) edge = Mathf.Min(edge, p.y);
-        return edge;
+        return Furthest(c, 0, -1).y;
     }
 
     public float LeftEdge(PolygonCollider2D c) {
-        float edge = float.MaxValue;
-        foreach (Vector2 p in Points(c)) edge = Mathf.Min(edge, p.x);
-        return edge;
+        return Furthest(c, -1, 0).x;
     }
 
     public float RightEdge(PolygonCollider2D c) {
-        float edge = float.MinValue;
-        foreach (Vector2 p in Points(c)) edge = Mathf.Max(edge, p.x);
-        return edge;
+        return Furthest(c, 1, 0).x;
     }
 
-    // Each corner is the point furthest out along its diagonal.
+    // Each edge and corner is the point furthest out in its direction.
     public Vector2 TopRightPolygonPoint(PolygonCollider2D c) {
         return Furthest(c, 1, 1);
     }
