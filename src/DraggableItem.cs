@@ -1235,11 +1235,10 @@ public class DraggableItem : TappableItem, IInputReceiver
         foreach (RaycastHit2D hit in hits)
         {
             DraggableItem item = hit.collider.gameObject.GetComponent<DraggableItem>();
-            // Only the first draggable hit is tested, and it may be this item. Later hits are
-            // never tried.
-            if (item is DraggableItem)
+            // Each draggable hit is tested, this item included; the first that changes the state wins.
+            if (item is DraggableItem && StateChangeRecipeBank.testSetNewState(this.transform.gameObject, item.gameObject, false))
             {
-                return StateChangeRecipeBank.testSetNewState(this.transform.gameObject, item.gameObject, false);
+                return true;
             }
         }
 

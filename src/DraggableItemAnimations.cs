@@ -251,6 +251,9 @@ public class DraggableItemAnimations : MonoBehaviour {
         StartMove(Move.position, mouth, 0.2f, null);
         StartScale(Scale.down, RestScale() * 0.1f, 0.3f, delegate {
             food.RemoveItemFromSurface();
+            if (TravelObjectsHandler.Instance != null) {
+                TravelObjectsHandler.Instance.ThrewAwayItem(food);
+            }
             Destroy(food.gameObject);
         });
     }

@@ -17,6 +17,7 @@ public class DraggingStateInWater : DraggingStateGeneral {
             item.DragFromSurface();
             item.playRemovedFromWaterSound();
             item.BringToFrontOfScreen();
+            item.RotateToAngle(item.originalRotation);
         }
     }
 

@@ -143,5 +143,7 @@ namespace UnityEngine {
         public TextAsset(string text) { m_Text = text; }
 
         public string text { get { return m_Text; } }
+
+        public override string ToString() { return m_Text; }
     }
 }

@@ -102,8 +102,9 @@ public class CharacterTests {
     }
 
     [Fact]
-    public void OnlyEdibleItemsAreEaten() {
-        BuildRoom();
+    public void OnlyEdibleItemsAreEatenAndTheEatenAreNoLongerInTheScene() {
+        TravelTests.LoadPark(CharacterScene.Build);
+        Camera.main.transform.position = new Vector3(-10.24f, 0, -10f);
         DraggableItem banana = DragTests.Find<DraggableItem>("Banana");
         DraggableItem ball = ParkScene.MakeItem<DraggableItem>("Ball", ParkScene.Floor, -18f, -6f, 0.5f, 0.5f);
         Vector3 mouth = Part("Character_Bo_Head").position;
@@ -113,6 +114,7 @@ public class CharacterTests {
 
         Assert.True(banana == null);
         Assert.Equal(ParkScene.Floor, ball.transform.parent);
+        Assert.DoesNotContain(TravelObjectsHandler.Instance.AllDraggableObjectsInScene, data => data.uniqueID == "Park_Banana");
         Assert.Null(Host.LastException);
     }
 

@@ -49,11 +49,15 @@ public class DataTests {
     }
 
     [Fact]
-    public void CookableItemLetGoOnTheFryingPanIsCooked() {
-        BuildRoom();
+    public void CookableItemLetGoOnTheFryingPanIsCookedWithAnotherItemLyingThere() {
+        // The ball is made first, so it is the first draggable hit on the pan.
+        DragTests.BuildRoom(room => { ParkScene.MakeItem<DraggableItem>("Ball", ParkScene.Floor, -9f, -4f, 1f, 1f); DataScene.Build(room); });
+        Camera.main.transform.position = new Vector3(-10f, 0, -10f);
         DraggableItem egg = DragTests.Find<DraggableItem>("Egg");
+        Vector3 pan = DragTests.Find<Transform>("FryingPan").position;
+        DragTests.Drag(DragTests.Find<DraggableItem>("Ball"), pan);
 
-        DragTests.Drag(egg, DragTests.Find<Transform>("FryingPan").position);
+        DragTests.Drag(egg, pan);
 
         Assert.True(egg.isCooked);
         Assert.Equal("Egg_Fried", SpriteName(egg));

@@ -97,5 +97,6 @@ public class LakeTests {
         duck.DragEnded(Camera.main.WorldToScreenPoint(new Vector3(9f, -3.7f, 0)), start, 0.02f, 0);
         Host.RunFor(1f);
         Assert.Equal(ParkScene.Floor, duck.transform.parent);
+        Assert.Equal(0f, Mathf.DeltaAngle(0f, duck.transform.eulerAngles.z), 2);
     }
 }

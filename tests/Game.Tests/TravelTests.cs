@@ -123,7 +123,7 @@ public class TravelTests {
     }
 
     [Fact]
-    public void UnreadableOldOrFailingSavesAreReplacedByAnEmptySave() {
+    public void UnreadableOldOrFailingSavesAreReplacedByTheBundledOrAnEmptySave() {
         string folder = LoadPark(Room);
         string file = Path.Combine(folder, "PersistentData_TelvelixTown.xml");
         Vector3 start = GameObject.Find("Ball").transform.position;
@@ -147,6 +147,17 @@ public class TravelTests {
         // Combined-from ids come in pairs: the load fails, the save is cleared, the scene reloaded.
         reloadSpoilt(data => data.SceneDatas.Find(s => s.SceneName == "Park").DraggableObjectsInScene
             .Find(t => t.UniqueID == "Park_Ball").CombinedFrom.Add("Park_Apple"));
+
+        // With a bundled save in Resources, an old save is replaced by it instead.
+        DragTests.Drag(DragTests.Find<DraggableItem>("Ball"), new Vector3(3f, -1.2f, 0));
+        Vector3 onShelf = GameObject.Find("Ball").transform.position;
+        Host.Quit();
+        string bundled = File.ReadAllText(file);
+        PersistentData old = Saved(folder);
+        old.VersionNumber = 7f;
+        old.Save(file);
+        LoadPark(room => { Room(room); Host.SetResource("SaveData/PersistentData_TelvelixTown", new TextAsset(bundled)); }, folder);
+        AssertAt("Ball", "Shelf", onShelf);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<TravelObjectsHandler>());
     }
 
