@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Characters: Bo and a baby on the floor, two hats, a banana, a chair, a sofa and a bed, in the
+/// Characters: Bo and a baby on the floor (a second baby in the first view), two hats, a banana, a chair, a sofa and a bed, in the
 /// part of the park left of the first view (drag the background to the right to see it). The
 /// builders make every character the same way: feet at the pivot, a body, a head with a blinking
 /// face, two arms with hands, two legs.
@@ -12,6 +12,7 @@ public static class CharacterScene {
     public static void Build(Transform room) {
         MakeCharacter<DraggableCharacter>("Bo", ParkScene.Floor, -12.9f, -5.3f, 1f);
         MakeCharacter<DraggableBaby>("Baby", ParkScene.Floor, -10.75f, -5f, 0.55f);
+        MakeCharacter<DraggableBaby>("Baby2", ParkScene.Floor, -3f, -6.7f, 0.55f);
         MakeHat("Chef_Hat", ParkScene.Floor, -16.2f, -5.4f);
         MakeHat("Party_Hat_1", ParkScene.Floor, -14.6f, -5.6f);
         ParkScene.MakeItem<DraggableItem>("Banana", ParkScene.Floor, -19.3f, -4.6f, 0.8f, 0.4f).isEdible = true;

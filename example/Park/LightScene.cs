@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Day and night: the light manager, the sun and moon in the sky (a tap on them turns day into
-/// night), the park's ambience, a fading lamp and a candle on the floor.
+/// night), the park's ambience, a fading lamp and a candle on the floor, and a broken wall lamp that
+/// flickers until it is tapped.
 /// </summary>
 public static class LightScene {
     public static void Build(Transform room) {
@@ -36,6 +37,10 @@ public static class LightScene {
         candleLight.currentBrightness = 7.5f;
         candle.AddComponent<DraggableItem>();
 
+        GameObject wallLamp = ParkScene.MakeSprite("WallLamp", ParkScene.Floor, -9f, 3f, 0.6f, 0.8f, ToggleScene.Order(3f, 0.8f));
+        wallLamp.AddComponent<LightSource>().maxBrightness = 6f;
+        wallLamp.AddComponent<BlinkingTappableLamp>();
+
         ParkScene.Describers.Add(Describe);
     }
 
@@ -65,6 +70,10 @@ public static class LightScene {
         LightSource light = go.GetComponent<LightSource>();
         if (light != null) {
             parts.Add("brightness " + light.currentBrightness.ToString("0.0"));
+        }
+        BlinkingTappableLamp broken = go.GetComponent<BlinkingTappableLamp>();
+        if (broken != null) {
+            parts.Add(broken.hasBeenFixed ? "fixed" : "flickering");
         }
         AudioSource source = go.GetComponent<AudioSource>();
         if (source != null && source.isPlaying) {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// The sidewalk below the room: the character picker area with the sidewalk (its tiles, and the
 /// surface characters stand on), the wall between it and the room, and the positioner; the button
 /// "ToggleSideWalkView" in the top left corner of the screen, which lowers the camera onto the
-/// sidewalk; two characters waiting off screen on the sidewalk.
+/// sidewalk; two characters waiting off screen on the sidewalk; a guitar on the floor.
 /// </summary>
 public static class SidewalkScene {
 
@@ -54,6 +54,15 @@ public static class SidewalkScene {
         Vector3 feet = surface.transform.position;
         CharacterScene.MakeCharacter<DraggableCharacter>("Fanna", surface.transform, feet.x - 14f, feet.y, 1f);
         CharacterScene.MakeCharacter<DraggableCharacter>("Gomez", surface.transform, feet.x + 14f, feet.y, 1f);
+
+        // A guitar on the floor, for a character on the sidewalk to hold and play with a tap.
+        GameObject guitar = ParkScene.MakeSprite("Guitar", ParkScene.Floor, 7.2f, -4.6f, 0.6f, 1.2f);
+        AudioParams song = guitar.AddComponent<AudioParams>();
+        song.soundEvent = AudioParams.SoundEvents.tap;
+        song.clipName = "GuitarSong";
+        song.loop = true;
+        guitar.AddComponent<Instrument>();
+        guitar.AddComponent<DraggableItem>();
 
         ParkScene.Describers.Add(Describe);
         if (!ParkScene.Describers.Contains(CharacterScene.Describe)) {

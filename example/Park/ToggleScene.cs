@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Tap to toggle: a window (toggle sprite), a fountain (particles), a windmill (looping animation),
 /// a door in front of a cupboard, a flower with grass, two radios, a TV on a table with a movie
-/// disc, and a money box with a coin. Their state sprites and frames are blank sprites in sheets.
+/// disc, a money box with a coin, a curtain, a water tap on the wall and a bell that rings when
+/// tapped. Their state sprites and frames are blank sprites in sheets.
 /// </summary>
 public static class ToggleScene {
     public const string Sheet = "Graphics/Park_SUFFIX/Toggles";
@@ -16,7 +17,7 @@ public static class ToggleScene {
         sprites = new Dictionary<string, Sprite>();
         Register(Sheet, "Window_Off", 2f, 2f, "Window_On", 2f, 2.4f, "Door_Off", 2f, 3f, "Door_On", 0.6f, 3f,
             "Flower_Off", 0.6f, 1f, "Flower_On", 0.8f, 1.2f, "TV_Off", 2.4f, 1.8f, "TV_On", 2.4f, 1.8f,
-            "Windmill00", 1.6f, 2.4f, "MoneyBox00", 1.2f, 1f);
+            "Windmill00", 1.6f, 2.4f, "MoneyBox00", 1.2f, 1f, "Curtain_Off", 2f, 2.4f, "Curtain_On", 0.8f, 2.4f);
         Register(Frames + "Windmill", "Windmill01", 1.6f, 2.4f, "Windmill02", 1.6f, 2.4f, "Windmill03", 1.6f, 2.4f,
             "Windmill_Shadow", 1.6f, 0.4f);
         Register(Frames + "MoneyBox", "MoneyBox01", 1.2f, 1.1f, "MoneyBox02", 1.2f, 1.2f);
@@ -78,6 +79,22 @@ public static class ToggleScene {
         Loader(box.gameObject);
         box.gameObject.AddComponent<AnimatedSprite>().hdAnimAtlasPath = Frames.Replace("SUFFIX", "hd") + "MoneyBox";
         ParkScene.MakeItem<DraggableMoney>("Coin", ParkScene.Floor, 3.2f, -5.6f, 0.4f, 0.4f);
+
+        // A curtain whose collider was sized by hand, narrower than its drawn-open sprite.
+        GameObject curtain = SheetSprite("Curtain", "Curtain_Off", -5f, 2f);
+        curtain.GetComponent<BoxCollider2D>().size = new Vector2(1.6f, 2.4f);
+        curtain.AddComponent<ToggleSprite>();
+        curtain.AddComponent<TappableItem>();
+
+        GameObject tap = ParkScene.MakeSprite("Tap", ParkScene.Floor, -9f, 0.5f, 0.8f, 0.6f, Order(0.5f, 0.6f));
+        tap.AddComponent<ToggleLogic>();
+        Sound(tap, AudioParams.SoundEvents.toggleOn, "WaterRunning", true);
+        Sound(tap, AudioParams.SoundEvents.toggleOff, "WaterStop", false);
+        tap.AddComponent<TappableItem>();
+
+        GameObject bell = ParkScene.MakeSprite("Bell", ParkScene.Floor, 9.7f, -3.9f, 0.5f, 0.6f);
+        Sound(bell, AudioParams.SoundEvents.tap, "BellRing", false);
+        bell.AddComponent<DraggableItem>();
 
         ParkScene.Describers.Add(Describe);
     }

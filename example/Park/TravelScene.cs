@@ -79,8 +79,8 @@ public static class TravelScene {
     public static void AddHandler(string scene) {
         HashSet<string> ids = new HashSet<string>();
         foreach (DraggableItem item in Object.FindObjectsOfType<DraggableItem>()) {
-            if (!(item is DraggableCharacter) && item.GetComponent<ItemData>() == null) {
-                AddPrefab(item.gameObject, (item is DraggableHat ? "Prefabs/Accessories/" : "Prefabs/Items/") + item.name);
+            if (item.GetComponent<ItemData>() == null) {
+                AddPrefab(item.gameObject, (item is DraggableCharacter ? "Prefabs/Characters/" : item is DraggableHat ? "Prefabs/Accessories/" : "Prefabs/Items/") + item.name);
             }
         }
         foreach (DraggableItem item in Object.FindObjectsOfType<DraggableItem>()) {
