@@ -78,9 +78,10 @@ public static class TravelScene {
     /// </summary>
     public static void AddHandler(string scene) {
         HashSet<string> ids = new HashSet<string>();
+        // The prefabs are copied before any item gets its data, so no copy carries another's.
         foreach (DraggableItem item in Object.FindObjectsOfType<DraggableItem>()) {
             if (item.GetComponent<ItemData>() == null) {
-                AddPrefab(item.gameObject, (item is DraggableCharacter ? "Prefabs/Characters/" : item is DraggableHat ? "Prefabs/Accessories/" : "Prefabs/Items/") + item.name);
+                AddPrefab(item.gameObject, PrefabPath(item));
             }
         }
         foreach (DraggableItem item in Object.FindObjectsOfType<DraggableItem>()) {
@@ -91,13 +92,12 @@ public static class TravelScene {
             data.originalScene = scene;
             SpriteTextureLoader loader = item.GetComponent<SpriteTextureLoader>();
             data.texturePath = loader != null ? loader.spritePath : "Graphics/" + scene + "_SUFFIX/";
+            data.prefabPath = PrefabPath(item);
             if (item is DraggableCharacter) {
                 data.uniqueID = Unique("Character_" + item.name, ids);
-                data.prefabPath = "Prefabs/Characters/" + item.name;
                 data.texturePath = "Graphics/Characters/" + item.name + "_SUFFIX/Character_" + item.name;
             } else {
                 data.uniqueID = Unique(scene + "_" + item.name, ids);
-                data.prefabPath = (item is DraggableHat ? "Prefabs/Accessories/" : "Prefabs/Items/") + item.name;
             }
         }
         foreach (MonoBehaviour state in Object.FindObjectsOfType<MonoBehaviour>()) {
@@ -118,9 +118,14 @@ public static class TravelScene {
         ParkScene.Make("TravelObjectsHandler", null, 0, 0).AddComponent<TravelObjectsHandler>();
     }
 
+    static string PrefabPath(DraggableItem item) {
+        return (item is DraggableCharacter ? "Prefabs/Characters/" : item is DraggableHat ? "Prefabs/Accessories/" : "Prefabs/Items/") + item.name;
+    }
+
     /// <summary>
     /// A prefab at path, unless one is there: a copy of the scene's item as the scene file has it,
-    /// from which the item is made again in a scene it is carried into.
+    /// from which the item is made again in a scene it is carried into. Made while CreatePrefab
+    /// builds, the copy is hidden and wakes no component; it then takes the empty prefab's place.
     /// </summary>
     static void AddPrefab(GameObject item, string path) {
         if (Resources.Load<GameObject>(path) != null) {
