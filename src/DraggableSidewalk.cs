@@ -79,7 +79,9 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
 
     public void DragMoved(Vector2 position, float deltaTime, int fingerId) {
         float x = Camera.main.ScreenToWorldPoint(position).x;
-        offsetX = Mathf.Clamp(offsetX + x - lastDragX, minX, maxX);
+        // A row outside its limits, as one that has just shrunk, only moves back in with the finger.
+        float moved = offsetX + x - lastDragX;
+        offsetX = x > lastDragX ? Mathf.Min(moved, Mathf.Max(offsetX, maxX)) : Mathf.Max(moved, Mathf.Min(offsetX, minX));
         lastDragX = x;
     }
 

@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Drag and drop: a low shelf, a table with a plate, an open box, a trash can and a wall hook, and
-/// items of different sizes on the floor: among them a wrapped gift, a scarf for the hook, a bun
-/// that stacks food, and an umbrella that opens while it is held.
+/// items of different sizes on the floor: among them a wrapped gift that a tap unwraps, a scarf for
+/// the hook, a bun that stacks food, and an umbrella that opens while it is held.
 /// </summary>
 public static class DragScene {
     public static void Build(Transform room) {
@@ -20,7 +20,8 @@ public static class DragScene {
         ParkScene.MakeItem<DraggableItem>("Apple", ParkScene.Floor, -0.3f, -3.2f, 0.5f, 0.5f).isEdible = true;
         DraggableItem plate = ParkScene.MakeItem<DraggableItem>("Plate", GameObject.Find("Table").transform, -3.3f, -2.05f, 1.2f, 0.3f);
         plate.gameObject.AddComponent<StackableSurface>();
-        ParkScene.MakeItem<DraggableGift>("Gift", ParkScene.Floor, -5.2f, -3.9f, 0.8f, 0.8f);
+        ParkScene.MakeItem<DraggableGift>("Gift", ParkScene.Floor, -5.2f, -3.9f, 0.8f, 0.8f)
+            .unwrappedSprite = Sprite.Create("Gift_Unwrapped", 0.8f, 0.8f);
         ParkScene.MakeItem<DraggableItem>("Scarf", ParkScene.Floor, -9.3f, -3.6f, 0.5f, 1f).isHangable = true;
         ParkScene.MakeItem<DraggableItem>("Bun", ParkScene.Floor, 9.5f, -5f, 1.2f, 0.3f).gameObject.AddComponent<StackableFoodSurface>();
         ParkScene.MakeItem<DraggableItem>("Umbrella", ParkScene.Floor, 8.3f, -4.3f, 0.4f, 1.4f)
@@ -41,6 +42,10 @@ public static class DragScene {
     }
 
     static string Describe(GameObject go) {
+        DraggableGift gift = go.GetComponent<DraggableGift>();
+        if (gift != null) {
+            return gift.hasBeenUnwrapped ? "unwrapped" : "wrapped";
+        }
         Surface surface = go.GetComponent<Surface>();
         if (surface == null || surface.NumberOfItems() == 0) {
             return null;

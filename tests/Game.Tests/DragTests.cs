@@ -82,9 +82,10 @@ public class DragTests {
         plate.AddToSurface(tray, -1.8f);
         Assert.NotEqual<Surface>(plate, SurfaceBelow(cup, -3.3f, -1.5f));
 
-        DraggableGift gift = ParkScene.MakeItem<DraggableGift>("Gift", ParkScene.LooseItems, 0, 0, 0.5f, 0.5f);
+        DraggableGift gift = Find<DraggableGift>("Gift");
         Assert.NotEqual("TrashCan", SurfaceBelow(gift, -4.8f, -4.7f).name);
-        gift.hasBeenUnwrapped = true;
+        ToggleTests.Tap("Gift");
+        Assert.True(gift.hasBeenUnwrapped);
         Assert.Equal("TrashCan", SurfaceBelow(gift, -4.8f, -4.7f).name);
 
         GameObject door = ParkScene.MakeSprite("Door", null, -7.3f, -4.6f, 3f, 2f, 3000);

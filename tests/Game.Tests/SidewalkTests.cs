@@ -98,6 +98,18 @@ public class SidewalkTests {
         // Eight characters make a row of 28, 7.52 wider than the screen: it moves half of that.
         Assert.Equal(3.76f, tiles.position.x, 2);
         Assert.Equal(3.76f - 7.68f - 5.12f, last.position.x, 2);
+
+        // Two fewer make a row only 0.52 wider than the screen: the row, now outside its limits,
+        // does not move against a finger going right, and comes back in with one going left.
+        positioner.RemoveCharacter(DragTests.Find<Character>("Extra0"));
+        positioner.RemoveCharacter(DragTests.Find<Character>("Extra1"));
+        sidewalk.DragStarted(new Vector2(600, 20), 0);
+        sidewalk.DragMoved(new Vector2(610, 20), 1f / 60f, 0);
+        Host.RunFrame();
+        Assert.Equal(3.76f, tiles.position.x, 2);
+        sidewalk.DragMoved(new Vector2(500, 20), 1f / 60f, 0);
+        Host.RunFrame();
+        Assert.Equal(1.56f, tiles.position.x, 2);
     }
 
     [Fact]

@@ -105,8 +105,9 @@ public class TravelTests {
         LoadPark(room => { Room(room); DataScene.Build(room); });
         Surface trash = DragTests.Find<TrashCanSurface>("TrashCan");
         GameObject sandwich = RecipeBank.getCombineToRecipe(GameObject.Find("Bread"), GameObject.Find("Cheese"));
+        ToggleTests.Tap("Gift");
         foreach (string name in new string[] { "Ball", "Gift" }) {
-            DragTests.Find<DraggableItem>(name).DropDownToNearestSurface(false, trash);
+            DragTests.Drag(DragTests.Find<DraggableItem>(name), new Vector3(-4.8f, -4.7f, 0));
         }
         sandwich.GetComponent<DraggableItem>().DropDownToNearestSurface(false, trash);
         Host.RunFor(1f);
