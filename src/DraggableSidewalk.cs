@@ -80,8 +80,7 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
     public void DragMoved(Vector2 position, float deltaTime, int fingerId) {
         float x = Camera.main.ScreenToWorldPoint(position).x;
         // A row outside its limits, as one that has just shrunk, only moves back in with the finger.
-        float moved = offsetX + x - lastDragX;
-        offsetX = x > lastDragX ? Mathf.Min(moved, Mathf.Max(offsetX, maxX)) : Mathf.Max(moved, Mathf.Min(offsetX, minX));
+        offsetX = Mathf.Clamp(offsetX + x - lastDragX, Mathf.Min(minX, offsetX), Mathf.Max(maxX, offsetX));
         lastDragX = x;
     }
 
