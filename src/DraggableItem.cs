@@ -849,15 +849,15 @@ public class DraggableItem : TappableItem, IInputReceiver
         }
         else
         {
-            // With no surface, the item keeps its height. The AddToSurface call further down then
-            // runs on a null surface.
+            // With no surface, the item keeps its place: it is neither lifted nor added anywhere.
             Debug.Log("Couldn't find surface");
             dropYPos = this.transform.position.y;
         }
 
         // On open surfaces, items are lifted onto a character or into a container standing at the
         // drop point instead of landing behind them.
-        if (!(this is DraggableCharacter) &&
+        if (targetSurface != null &&
+            !(this is DraggableCharacter) &&
             !(targetSurface is ContainerSurface) &&
             !(targetSurface is LakeSurface) &&
             !(targetSurface is ChairSurface) &&
@@ -935,7 +935,7 @@ public class DraggableItem : TappableItem, IInputReceiver
             
             animationController.RunMoveToPositionAnimation(this, posBeforeFall);
         }
-        else
+        else if (targetSurface != null)
         {
             targetSurface.AddToSurface(this, dropYPos);
             animationController.RunFallDownAnimation(this, dropYPos, dropXPos, withBounce, targetSurface);

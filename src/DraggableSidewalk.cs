@@ -38,6 +38,10 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
         this.SubscribeToEvent<Button.ButtonEvent>(OnToggleSidewalkView);
     }
 
+    void OnEnable() {
+        this.SubscribeToEvent<Button.ButtonEvent>(OnToggleSidewalkView);
+    }
+
     void OnDisable() {
         this.UnsubscribeFromEvent<Button.ButtonEvent>(OnToggleSidewalkView);
     }

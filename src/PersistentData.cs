@@ -177,10 +177,10 @@ public class PersistentData
 		    }
 		    catch (System.Exception)
 			{
-			// If the file can't be deserialized, all loaded fields are replaced with a fresh
-			// PersistentData, so existing data in memory is cleared rather than kept.
+			// If the file can't be deserialized, the error goes on to Load, which returns false
+			// and keeps the data in memory as it was.
 			Debug.LogError("ERROR!! Save file can't be deserialized");
-			temp = new PersistentData();
+			throw;
 			}
             
             

@@ -30,6 +30,11 @@ public class Sidewalk : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+       Events.Instance.AddListener<LightingEvent> (OnLightingChanged);
+    }
+
     void OnDisable()
     {
        Events.Instance.RemoveListener<LightingEvent> (OnLightingChanged);         
@@ -45,9 +50,8 @@ public class Sidewalk : MonoBehaviour
             Sprite sprite = SpriteTextureLoader.GetSprite(baseSpritesResourcePath, "Sidewalk_" + i);
             if (sprite == null)
             {
-                // The fallback path appends "_i" directly after the trailing slash of the folder
-                // path.
-                sprite = Resources.Load<Sprite> (baseSpritesResourcePath + "_" + i);
+                // The fallback loads the tile by its own path inside the folder.
+                sprite = Resources.Load<Sprite> (baseSpritesResourcePath + "Sidewalk_" + i);
             }
             sprites.Add (sprite);
         }
@@ -78,9 +82,9 @@ public class Sidewalk : MonoBehaviour
         int numToCreate = Mathf.CeilToInt (RoomDimensions.Instance.CameraWidth / spriteWidth) + 1;
         totalSpritesWidth = sprites [0].bounds.size.x * numToCreate;
 
-        // The first tile is centered one tile width right of the strip's left edge, so the row
-        // ends up shifted right of center.
-        float xPos = transform.position.x - totalSpritesWidth / 2 + spriteWidth;
+        // The first tile is centered half a tile width right of the strip's left edge, so the row
+        // is centered on the sidewalk.
+        float xPos = transform.position.x - totalSpritesWidth / 2 + spriteWidth / 2;
 
         int spriteIndex = 0;
 

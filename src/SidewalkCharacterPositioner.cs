@@ -43,6 +43,10 @@ public class SidewalkCharacterPositioner : MonoBehaviour
 		this.SubscribeToEvent<Button.ButtonEvent>(OnToggleSideWalk);
 	}
 
+	void OnEnable(){
+		this.SubscribeToEvent<Button.ButtonEvent>(OnToggleSideWalk);
+	}
+
 	void OnDisable(){
 		this.UnsubscribeFromEvent<Button.ButtonEvent>(OnToggleSideWalk);
 	}
@@ -64,8 +68,9 @@ public class SidewalkCharacterPositioner : MonoBehaviour
 	public void EnterSidewalk ()
 	{
 		// Must run before the loop below, which reads SidewalkPosition values that
-		// ReorganizeCharacters has just reassigned.
-		draggableSidewalk.UpdateMinAndMaxPositions (true);
+		// ReorganizeCharacters has just reassigned. A scene may have no draggable sidewalk.
+		if (draggableSidewalk != null)
+			draggableSidewalk.UpdateMinAndMaxPositions (true);
 
 		ReorganizeCharacters ();
 

@@ -54,6 +54,22 @@ public class DragTests {
         Assert.Null(Host.LastException);
     }
 
+    [Fact]
+    public void ItemLetGoWithNoSurfaceBelowStaysWhereItWasLetGo() {
+        BuildRoom(room => {
+            DragScene.Build(room);
+            ParkScene.Floor.name = "Floor";
+            Object.Destroy(ParkScene.Floor.GetComponent<BoxCollider2D>());
+        });
+        DraggableItem cup = Find<DraggableItem>("Cup");
+
+        Drag(cup, new Vector3(5f, 3f, 0));
+
+        Assert.Null(Host.LastException);
+        Assert.Equal(5f, cup.transform.position.x, 1);
+        Assert.Equal(3f, cup.transform.position.y, 1);
+    }
+
     static Surface SurfaceBelow(DraggableItem item, float x, float y) {
         item.transform.position = new Vector3(x, y, 0);
         Host.RunFrame();

@@ -42,18 +42,17 @@ public class PersistentDataTests {
     }
 
     [Fact]
-    public void FileThatIsNotSaveXmlLeavesFreshData() {
+    public void FileThatIsNotSaveXmlFailsToLoadAndKeepsTheData() {
         string path = TempFile();
         File.WriteAllText(path, "<NotASave><Broken>");
         PersistentData data = new PersistentData();
         data.HasBeenInitialized = true;
         data.SceneDatas.Add(new SceneData { SceneName = "Park" });
 
-        data.Load(path);
+        Assert.False(data.Load(path));
 
-        Assert.False(data.HasBeenInitialized);
-        Assert.Empty(data.SceneDatas);
-        Assert.Empty(data.ObjectsOnSidewalk);
+        Assert.True(data.HasBeenInitialized);
+        Assert.Equal("Park", Assert.Single(data.SceneDatas).SceneName);
         File.Delete(path);
     }
 

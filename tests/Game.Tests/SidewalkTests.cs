@@ -51,6 +51,34 @@ public class SidewalkTests {
     }
 
     [Fact]
+    public void ButtonOpensTheViewInASceneWithoutTheDraggableSidewalk() {
+        DragTests.BuildRoom(room => {
+            SidewalkScene.Build(room);
+            Object.DestroyImmediate(GameObject.Find("Sidewalk").GetComponent<DraggableSidewalk>());
+        });
+
+        TapButton();
+        Host.RunFor(0.5f);
+
+        Assert.Null(Host.LastException);
+        Assert.True(DragTests.Find<Character>("Fanna").IsWalking);
+    }
+
+    [Fact]
+    public void TilesThatTheFolderLookupMissesAreLoadedByTheirOwnPaths() {
+        DragTests.BuildRoom(room => {
+            string folder = "Graphics/Backgrounds/CharacterPicker_Backgrounds/" + Application.loadedLevelName + "/" + Utilities.Instance.TextureSuffix() + "/";
+            for (int i = 1; i <= 3; i++) {
+                Host.SetResource(folder + "Sidewalk_" + i, Sprite.Create("Tile" + i, SidewalkScene.TileWidth, SidewalkScene.TileHeight));
+            }
+            ParkScene.Make("Sidewalk", room, 0, -9f).AddComponent<Sidewalk>();
+        });
+
+        Assert.Null(Host.LastException);
+        Assert.Equal("Tile1", GameObject.Find("SpriteRenderer0").GetComponent<SpriteRenderer>().sprite.name);
+    }
+
+    [Fact]
     public void AddCharacterKeepsTheRowInOrderOfX() {
         SidewalkCharacterPositioner positioner = BuildRoom();
         Character bo = AddCharacter("Bo", 0f);
@@ -88,7 +116,7 @@ public class SidewalkTests {
         }
         Transform tiles = GameObject.Find("Sidewalk").transform;
         Transform last = tiles.Cast<Transform>().Last();
-        Assert.Equal(12.8f, last.position.x, 2);
+        Assert.Equal(10.24f, last.position.x, 2);
         DraggableSidewalk sidewalk = tiles.GetComponent<DraggableSidewalk>();
 
         sidewalk.DragStarted(new Vector2(100, 20), 0);
@@ -97,7 +125,7 @@ public class SidewalkTests {
 
         // Eight characters make a row of 28, 7.52 wider than the screen: it moves half of that.
         Assert.Equal(3.76f, tiles.position.x, 2);
-        Assert.Equal(3.76f - 7.68f - 5.12f, last.position.x, 2);
+        Assert.Equal(3.76f - 10.24f - 5.12f, last.position.x, 2);
 
         // Two fewer make a row only 0.52 wider than the screen: the row, now outside its limits,
         // does not move against a finger going right, and comes back in with one going left.
