@@ -39,16 +39,19 @@ public class AnimatedSprite : BaseToggleSprite {
 
             if(!loop) {
                 // A toggled, non-looping object starts parked on its final frame, so the next
-                // toggle plays it backward.
-                currentFrame = animationSprites.Count - 1;
-                spriteRenderer.sprite = animationSprites[currentFrame];
+                // toggle plays it backward. Without frames it keeps its sprite.
+                if(animationSprites != null) {
+                    currentFrame = animationSprites.Count - 1;
+                    spriteRenderer.sprite = animationSprites[currentFrame];
+                }
             }
             else {
                 isPlaying = true;
                 if (transform.GetComponent<ParticleController>())
                     transform.GetComponent<ParticleController>().toggleParticles(isPlaying);
             }
-            stl.animAtlasPath = animAtlasPath;
+            if(stl != null)
+                stl.animAtlasPath = animAtlasPath;
             // Forward means that after Start the first reversal in ToggleState flips this to
             // backward.
             isPlayingBackwards = false;

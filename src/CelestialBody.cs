@@ -109,7 +109,8 @@ public class CelestialBody : MonoBehaviour {
 		isActive = true;
 		rays1.SetActive(true);
 		rays2.SetActive(true);
-		// Starts a new blink chain. Calling this again while active starts a second chain.
+		// A blink chain still waiting is stopped, so only the new one runs.
+		StopAllCoroutines();
 		StartCoroutine(Blink(.5f));
 	}
 }

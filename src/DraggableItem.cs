@@ -1007,9 +1007,9 @@ public class DraggableItem : TappableItem, IInputReceiver
 
         if (handSurface != null)
         {
-            // A different or earlier hover is ended first, so a character never keeps a stale
+            // A hover over another character is ended first, so a character never keeps a stale
             // hover from this item.
-            if (hoveringAboveCharacter != null)
+            if (hoveringAboveCharacter != null && hoveringAboveCharacter != handSurface.character)
             {
                 this.StopHovering();
             }
@@ -1021,8 +1021,7 @@ public class DraggableItem : TappableItem, IInputReceiver
                 hoveringAboveLeftHand = true;
 
                 // Moving from one hand to the other of the same character clears the other hand's
-                // flag. StopHovering above has already cleared both calls, so this is only reached
-                // when no character was stored.
+                // flag.
                 if (hoveringAboveRightHand == true)
                 {
                     hoveringAboveCharacter.ItemStoppedHoveringAboveRightHand();
@@ -1343,6 +1342,9 @@ public class DraggableItem : TappableItem, IInputReceiver
                 continue;
             }
 
+            // The lake material made for this renderer in AddWaterMaterial is not used again.
+            if (renderer.sharedMaterial != originalMaterial && renderer.sharedMaterial.name == "Sprites/Sprites-In-Lake")
+                Destroy(renderer.sharedMaterial);
             renderer.sharedMaterial = originalMaterial;
         }
     }

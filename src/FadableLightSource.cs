@@ -36,8 +36,8 @@ public class FadableLightSource : LightSource {
             if(sprite != null) {
                 sprite.color = LightManager.Instance.getTintForSprite(sprite.transform.position, isLitAsBackground);
             }
-            // Lerp returns the target exactly when t reaches 1, so this equality ends the fade.
-            if(currentBrightness == targetBrightness) {
+            // The fade ends when t reaches 1, whether or not Lerp's result rounds to the target.
+            if(t >= 1.0f) {
                 fadingIsActive = false;
             }
             LightManager.Instance.UpdateBackgroundAndLighting();

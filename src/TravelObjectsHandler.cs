@@ -459,7 +459,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			tod2.PrefabPath = tod.PrefabPath;
 			tod2.TexturePath = tod.TexturePath;
 			tod2.Parent = tod.Parent;
-			tod2.CombinedFrom = tod.CombinedFrom;
+			tod2.CombinedFrom = new List<string>(tod.CombinedFrom);
 			
 			// CombinedFrom is stored flat, as ID then scene for each parent. A count above 2 means
 			// more than one parent, which the code reports as an error but does not reject.
@@ -1260,9 +1260,7 @@ public class TravelObjectsHandler : MonoBehaviour
 					if (currentSceneData.RemovedTravelObjectDatas.Find((TravelObjectData s) => s.UniqueID == childItemData.uniqueID) != null)
 					{
 						flag = true;
-						// This break leaves the whole child loop, so the remaining children of
-						// this character are not recorded either.
-						break;
+						continue;
 					}
 					
 					if (flag)

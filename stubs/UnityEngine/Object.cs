@@ -197,6 +197,7 @@ namespace UnityEngine {
         }
 
         public void StopCoroutine(string methodName) { Stop(c => c.method == methodName); }
+        public void StopAllCoroutines() { Stop(c => true); }
         internal void Stop(Func<Coroutine, bool> which) {
             foreach (Coroutine c in Host.coroutines) if (c.owner == this && which(c)) c.done = true;
         }
