@@ -35,7 +35,6 @@ public class DraggableSidewalk : MonoBehaviour, IInputReceiver {
         positioner = (SidewalkCharacterPositioner)FindObjectOfType(typeof(SidewalkCharacterPositioner));
         cameraRestY = Camera.main.transform.position.y;
         offsetX = view.position.x - Camera.main.transform.position.x;
-        this.SubscribeToEvent<Button.ButtonEvent>(OnToggleSidewalkView);
     }
 
     void OnEnable() {

@@ -73,7 +73,6 @@ public class Sidewalk : MonoBehaviour
 
     void SetupSpriteRenderers ()
     {
-        Events.Instance.AddListener<LightingEvent> (OnLightingChanged);         
         LoadSprites ();
 
         spriteWidth = sprites [0].bounds.size.x;

@@ -39,8 +39,6 @@ public class SidewalkCharacterPositioner : MonoBehaviour
 	{
 		if(GameObject.Find("Sidewalk") != null)
 			draggableSidewalk = GameObject.Find("Sidewalk").GetComponent<DraggableSidewalk> ();
-
-		this.SubscribeToEvent<Button.ButtonEvent>(OnToggleSideWalk);
 	}
 
 	void OnEnable(){
