@@ -67,14 +67,14 @@ public class TravelObjectsHandler : MonoBehaviour
 	/// </summary>
 	private static void LoadOriginalData()
 	{
-		string text = "SaveData/PersistentData_TelvelixTown";
-		if (persistentData.LoadFromResources(text))
+		string resourcePath = "SaveData/PersistentData_TelvelixTown";
+		if (persistentData.LoadFromResources(resourcePath))
 		{
-			Debug.Log("Loaded save file from " + text);
+			Debug.Log("Loaded save file from " + resourcePath);
 		}
 		else
 		{
-			Debug.Log("Failed to load file from " + text);
+			Debug.Log("Failed to load file from " + resourcePath);
 			Debug.Log("Will clear persistent data");
 			persistentData = new PersistentData();
 			persistentData.VersionNumber = currentVersionNumber;
@@ -139,7 +139,7 @@ public class TravelObjectsHandler : MonoBehaviour
 		// the try block.
 		if (!persistentData.HasBeenInitialized)
 		{
-			string[] array = new string[]
+			string[] sceneNames = new string[]
 			{
 				"Park",
 				"Restaurant",
@@ -149,7 +149,7 @@ public class TravelObjectsHandler : MonoBehaviour
 				"Store",
 				"ParkWithLake"
 			};
-			foreach (string sceneName in array)
+			foreach (string sceneName in sceneNames)
 			{
 				SceneData sceneData = new SceneData();
 				sceneData.SceneName = sceneName;
@@ -196,11 +196,11 @@ public class TravelObjectsHandler : MonoBehaviour
 				}
 			}
 			
-			foreach (TravelObjectData tod2 in currentSceneData.StaticObjectsInScene)
+			foreach (TravelObjectData tod in currentSceneData.StaticObjectsInScene)
 			{
-				if (AllObjectsInScene.ContainsKey(tod2.UniqueID))
+				if (AllObjectsInScene.ContainsKey(tod.UniqueID))
 				{
-					AllObjectsInScene[tod2.UniqueID].tod = tod2;
+					AllObjectsInScene[tod.UniqueID].tod = tod;
 				}
 			}
 			
@@ -208,10 +208,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			// destroyed. It is recreated from its sidewalk record below, so only one copy exists.
 			foreach (TravelObjectData travelObjectData in persistentData.ObjectsOnSidewalk)
 			{
-				if (!AllObjectsInScene.ContainsKey(travelObjectData.UniqueID))
-				{
-				}
-				else
+				if (AllObjectsInScene.ContainsKey(travelObjectData.UniqueID))
 				{
 					DestroyTravelObject(travelObjectData);
 				}
@@ -220,10 +217,10 @@ public class TravelObjectsHandler : MonoBehaviour
 			// Objects this scene has lost to other scenes, or to the bin, are destroyed. The list
 			// is kept so the next save writes them out again.
 			RemovedObjects = new List<TravelObjectData>();
-			foreach (TravelObjectData travelObjectData2 in currentSceneData.RemovedTravelObjectDatas)
+			foreach (TravelObjectData travelObjectData in currentSceneData.RemovedTravelObjectDatas)
 			{
-				RemovedObjects.Add(travelObjectData2);
-				DestroyTravelObject(travelObjectData2);
+				RemovedObjects.Add(travelObjectData);
+				DestroyTravelObject(travelObjectData);
 			}
 			
 			AddedObjects = new List<string>();
@@ -231,16 +228,16 @@ public class TravelObjectsHandler : MonoBehaviour
 			// RemovedObjects was added and then taken away again. It stays out of the draggable
 			// list, and it is destroyed unless it is also on the sidewalk, where the loop below
 			// needs it.
-			foreach (TravelObjectData travelObjectData3 in currentSceneData.AddedTravelObjectDatas)
+			foreach (TravelObjectData travelObjectData in currentSceneData.AddedTravelObjectDatas)
 			{
-				DraggableItemData draggableItemData = CreateTravelObject(travelObjectData3);
+				DraggableItemData draggableItemData = CreateTravelObject(travelObjectData);
 				if (draggableItemData != null)
 				{
 					AddedObjects.Add(draggableItemData.uniqueID);
-					if (RemovedObjects.Find((TravelObjectData s) => s.UniqueID == travelObjectData3.UniqueID) != null)
+					if (RemovedObjects.Find((TravelObjectData s) => s.UniqueID == travelObjectData.UniqueID) != null)
 					{
 						AllDraggableObjectsInScene.Remove(draggableItemData);
-						if (persistentData.ObjectsOnSidewalk.Find((TravelObjectData s) => s.UniqueID == travelObjectData3.UniqueID) == null)
+						if (persistentData.ObjectsOnSidewalk.Find((TravelObjectData s) => s.UniqueID == travelObjectData.UniqueID) == null)
 						{
 							SafelyDestroyItem(draggableItemData);
 						}
@@ -255,12 +252,12 @@ public class TravelObjectsHandler : MonoBehaviour
 			ObjectsOnSidewalk = new List<DraggableItemData>();
 			// CreateTravelObject returns the existing instance when the ID is already indexed, so
 			// sidewalk items that were also added here are not created twice.
-			foreach (TravelObjectData tod3 in persistentData.ObjectsOnSidewalk)
+			foreach (TravelObjectData tod in persistentData.ObjectsOnSidewalk)
 			{
-				DraggableItemData draggableItemData2 = CreateTravelObject(tod3);
-				if (draggableItemData2 != null)
+				DraggableItemData draggableItemData = CreateTravelObject(tod);
+				if (draggableItemData != null)
 				{
-					ObjectsOnSidewalk.Add(draggableItemData2);
+					ObjectsOnSidewalk.Add(draggableItemData);
 				}
 			}
 			
@@ -275,17 +272,17 @@ public class TravelObjectsHandler : MonoBehaviour
 		{
 			HandleException(e);
 		}
-		catch (NullReferenceException e2)
+		catch (NullReferenceException e)
 		{
-			HandleException(e2);
+			HandleException(e);
 		}
-		catch (KeyNotFoundException e3)
+		catch (KeyNotFoundException e)
 		{
-			HandleException(e3);
+			HandleException(e);
 		}
-		catch (Exception e4)
+		catch (Exception e)
 		{
-			HandleException(e4);
+			HandleException(e);
 		}
 	}
 	
@@ -308,24 +305,24 @@ public class TravelObjectsHandler : MonoBehaviour
 	/// </summary>
 	private void AddItemsToNearestSurface()
 	{
-		List<DraggableItemData> list = new List<DraggableItemData>();
+		List<DraggableItemData> itemsWithoutSurface = new List<DraggableItemData>();
 		foreach (DraggableItemData draggableItemData in AllDraggableObjectsInScene)
 		{
 			if (draggableItemData.gameObject.transform.parent == null || draggableItemData.gameObject.transform.parent.GetComponent<Surface>() == null)
 			{
-				list.Add(draggableItemData);
+				itemsWithoutSurface.Add(draggableItemData);
 			}
 		}
 		
-		foreach (DraggableItemData draggableItemData2 in list)
+		foreach (DraggableItemData draggableItemData in itemsWithoutSurface)
 		{
-			if (draggableItemData2.transform.parent != null && draggableItemData2.transform.parent.GetComponent<DraggableGift>())
+			if (draggableItemData.transform.parent != null && draggableItemData.transform.parent.GetComponent<DraggableGift>())
 			{
 				continue;
 			}
 			
-			Debug.Log(draggableItemData2 + " will drop down to nearest surface");
-			draggableItemData2.gameObject.GetComponent<DraggableItem>().DropDownToNearestSurface(false, null);
+			Debug.Log(draggableItemData + " will drop down to nearest surface");
+			draggableItemData.gameObject.GetComponent<DraggableItem>().DropDownToNearestSurface(false, null);
 		}
 	}
 	
@@ -449,28 +446,28 @@ public class TravelObjectsHandler : MonoBehaviour
 			}
 			
 			TravelObjectData tod = AllObjectsInScene[itemData.uniqueID].tod;
-			TravelObjectData tod2 = new TravelObjectData();
-			tod2.Name = tod.Name;
-			tod2.UniqueID = tod.UniqueID;
-			tod2.OriginalScene = tod.OriginalScene;
-			tod2.xPos = tod.xPos;
-			tod2.yPos = tod.yPos;
-			tod2.zPos = tod.zPos;
-			tod2.PrefabPath = tod.PrefabPath;
-			tod2.TexturePath = tod.TexturePath;
-			tod2.Parent = tod.Parent;
-			tod2.CombinedFrom = new List<string>(tod.CombinedFrom);
+			TravelObjectData removedTod = new TravelObjectData();
+			removedTod.Name = tod.Name;
+			removedTod.UniqueID = tod.UniqueID;
+			removedTod.OriginalScene = tod.OriginalScene;
+			removedTod.xPos = tod.xPos;
+			removedTod.yPos = tod.yPos;
+			removedTod.zPos = tod.zPos;
+			removedTod.PrefabPath = tod.PrefabPath;
+			removedTod.TexturePath = tod.TexturePath;
+			removedTod.Parent = tod.Parent;
+			removedTod.CombinedFrom = new List<string>(tod.CombinedFrom);
 			
 			// CombinedFrom is stored flat, as ID then scene for each parent. A count above 2 means
 			// more than one parent, which the code reports as an error but does not reject.
-			if (tod2.CombinedFrom.Count > 2)
+			if (removedTod.CombinedFrom.Count > 2)
 			{
-				Debug.LogError("ERROR!!!! Combined from list is too long for " + tod2.UniqueID);
+				Debug.LogError("ERROR!!!! Combined from list is too long for " + removedTod.UniqueID);
 			}
 			
-			if (RemovedObjects.Find((TravelObjectData s) => s.UniqueID == tod2.UniqueID) == null)
+			if (RemovedObjects.Find((TravelObjectData s) => s.UniqueID == removedTod.UniqueID) == null)
 			{
-				RemovedObjects.Add(tod2);
+				RemovedObjects.Add(removedTod);
 			}
 		}
 		
@@ -484,10 +481,10 @@ public class TravelObjectsHandler : MonoBehaviour
 	/// </summary>
 	public void HandleObjectSceneAddition(DraggableItem item, string prefabPath)
 	{
-		string text = Application.loadedLevelName;
+		string sceneName = Application.loadedLevelName;
 		DraggableItemData draggableItemData = item.gameObject.AddComponent<DraggableItemData>();
 		draggableItemData.prefabPath = prefabPath;
-		draggableItemData.originalScene = text;
+		draggableItemData.originalScene = sceneName;
 		
 		if (item.gameObject.GetComponent<SpriteTextureLoader>() != null)
 		{
@@ -502,30 +499,29 @@ public class TravelObjectsHandler : MonoBehaviour
 		
 		// The default ID is scene, name and world position, for example "Park_Ball_1.5_-2_0".
 		// Characters and accessories use fixed IDs so they keep the same ID across scenes.
-		string text2 = text + "_" + item.gameObject.name + "_" + item.gameObject.transform.position.x + "_" + item.gameObject.transform.position.y + "_" + item.gameObject.transform.position.z;
+		string uniqueID = sceneName + "_" + item.gameObject.name + "_" + item.gameObject.transform.position.x + "_" + item.gameObject.transform.position.y + "_" + item.gameObject.transform.position.z;
 		if (item.gameObject.GetComponent<DraggableCharacter>() != null)
 		{
-			text2 = "Character_" + item.gameObject.name;
+			uniqueID = "Character_" + item.gameObject.name;
 		}
 		else if (item.gameObject.GetComponent<DraggableHat>() != null)
 		{
-			text2 = "Accessory_" + item.gameObject.name;
+			uniqueID = "Accessory_" + item.gameObject.name;
 		}
 		
 		// On a clash, one random suffix in [10, 100000) is tried. If that also clashes,
 		// registration stops and leaves a DraggableItemData with no ID on the object.
-		if (AllObjectsInScene.ContainsKey(text2))
+		if (AllObjectsInScene.ContainsKey(uniqueID))
 		{
-			int num = UnityEngine.Random.Range(10, 100000);
-			text2 = text2 + "_" + num;
-			if (AllObjectsInScene.ContainsKey(text2))
+			uniqueID = uniqueID + "_" + UnityEngine.Random.Range(10, 100000);
+			if (AllObjectsInScene.ContainsKey(uniqueID))
 			{
-				Debug.LogError("ERROR! UniqueId " + text2 + " already exists, aborting!");
+				Debug.LogError("ERROR! UniqueId " + uniqueID + " already exists, aborting!");
 				return;
 			}
 		}
 		
-		draggableItemData.uniqueID = text2;
+		draggableItemData.uniqueID = uniqueID;
 		
 		ItemInScene itemInScene = new ItemInScene();
 		itemInScene.itemData = draggableItemData;
@@ -611,19 +607,19 @@ public class TravelObjectsHandler : MonoBehaviour
 		// dropped so it reappears in its home scene.
 		if (shouldSpawnAgain)
 		{
-			foreach (List<string> list in itemData.combinedFrom)
+			foreach (List<string> parentPair in itemData.combinedFrom)
 			{
-				if (list.Count > 2)
+				if (parentPair.Count > 2)
 				{
 					Debug.LogError("ERROR!!!! Combined from list is too long for " + itemData.uniqueID);
 				}
 				
-				string parentID = list[0];
-				string parentScene = list[1];
-				SceneData sceneData2 = persistentData.SceneDatas.Find((SceneData e) => e.SceneName == parentScene);
-				if (sceneData2 != null && sceneData2 != currentSceneData)
+				string parentID = parentPair[0];
+				string parentScene = parentPair[1];
+				SceneData parentSceneData = persistentData.SceneDatas.Find((SceneData e) => e.SceneName == parentScene);
+				if (parentSceneData != null && parentSceneData != currentSceneData)
 				{
-					sceneData2.RemovedTravelObjectDatas.Remove(sceneData2.RemovedTravelObjectDatas.Find((TravelObjectData s) => s.UniqueID == parentID));
+					parentSceneData.RemovedTravelObjectDatas.Remove(parentSceneData.RemovedTravelObjectDatas.Find((TravelObjectData s) => s.UniqueID == parentID));
 				}
 				else
 				{
@@ -708,47 +704,47 @@ public class TravelObjectsHandler : MonoBehaviour
 		
 		gameObject.transform.localPosition = new Vector3(travelObjectData.xPos, travelObjectData.yPos, travelObjectData.zPos);
 		
-		DraggableItemData draggableItemData = gameObject.gameObject.AddComponent<DraggableItemData>();
+		DraggableItemData draggableItemData = gameObject.AddComponent<DraggableItemData>();
 		draggableItemData.texturePath = travelObjectData.TexturePath;
 		draggableItemData.prefabPath = travelObjectData.PrefabPath;
 		draggableItemData.originalScene = travelObjectData.OriginalScene;
 		draggableItemData.uniqueID = travelObjectData.UniqueID;
 		draggableItemData.name = travelObjectData.Name;
 		
-		ItemInScene itemInScene2 = new ItemInScene();
-		itemInScene2.itemData = draggableItemData;
-		itemInScene2.tod = travelObjectData;
-		AllObjectsInScene.Add(draggableItemData.uniqueID, itemInScene2);
+		ItemInScene newItemInScene = new ItemInScene();
+		newItemInScene.itemData = draggableItemData;
+		newItemInScene.tod = travelObjectData;
+		AllObjectsInScene.Add(draggableItemData.uniqueID, newItemInScene);
 		
 		// Children are indexed so that attached items can be parented to them by name. A
 		// character's child IDs are bare names, so a stored parent of "Character_Bo_Head" needs a
 		// child of that name. If an ID is already taken, the new entry replaces the old one.
-		foreach (Transform transform in gameObject.transform)
+		foreach (Transform child in gameObject.transform)
 		{
-			if (transform.gameObject.name == "PivotTransforms")
+			if (child.gameObject.name == "PivotTransforms")
 			{
 				continue;
 			}
 			
-			ItemData itemData = transform.gameObject.AddComponent<ItemData>();
-			string text = transform.gameObject.name + "_" + transform.transform.position.x + "_" + transform.transform.position.y + "_" + transform.transform.position.z;
+			ItemData itemData = child.gameObject.AddComponent<ItemData>();
+			string childID = child.gameObject.name + "_" + child.position.x + "_" + child.position.y + "_" + child.position.z;
 			if (gameObject.GetComponent<DraggableCharacter>() != null)
 			{
-				text = transform.gameObject.name;
+				childID = child.gameObject.name;
 			}
 			
-			itemData.uniqueID = text;
+			itemData.uniqueID = childID;
 			itemData.texturePath = travelObjectData.TexturePath;
 			
-			ItemInScene itemInScene3 = new ItemInScene();
-			itemInScene3.itemData = itemData;
+			ItemInScene childItemInScene = new ItemInScene();
+			childItemInScene.itemData = itemData;
 			if (!AllObjectsInScene.ContainsKey(itemData.uniqueID))
 			{
-				AllObjectsInScene.Add(itemData.uniqueID, itemInScene3);
+				AllObjectsInScene.Add(itemData.uniqueID, childItemInScene);
 			}
 			else
 			{
-				AllObjectsInScene[itemData.uniqueID] = itemInScene3;
+				AllObjectsInScene[itemData.uniqueID] = childItemInScene;
 			}
 		}
 		
@@ -853,14 +849,14 @@ public class TravelObjectsHandler : MonoBehaviour
 			LoadDataForItem(itemData);
 		}
 		
-		foreach (ItemData itemData2 in StaticObjectsInScene)
+		foreach (ItemData itemData in StaticObjectsInScene)
 		{
-			LoadDataForItem(itemData2);
+			LoadDataForItem(itemData);
 		}
 		
-		foreach (DraggableItemData itemData3 in ObjectsOnSidewalk)
+		foreach (DraggableItemData itemData in ObjectsOnSidewalk)
 		{
-			LoadDataForItem(itemData3);
+			LoadDataForItem(itemData);
 		}
 	}
 	
@@ -903,8 +899,7 @@ public class TravelObjectsHandler : MonoBehaviour
 		
 		if (itemInScene.tod == null)
 		{
-			TravelObjectData travelObjectData = CreateTravelObjectDataForItemData(itemData);
-			itemInScene.tod = travelObjectData;
+			itemInScene.tod = CreateTravelObjectDataForItemData(itemData);
 		}
 		
 		if (itemInScene.tod.Parent != null && itemInScene.tod.Parent.Length > 0)
@@ -933,10 +928,10 @@ public class TravelObjectsHandler : MonoBehaviour
 			// setup try block turns into a save reset.
 			for (int i = 0; i < itemInScene.tod.CombinedFrom.Count; i += 2)
 			{
-				List<string> list = new List<string>();
-				list.Add(itemInScene.tod.CombinedFrom[i]);
-				list.Add(itemInScene.tod.CombinedFrom[i + 1]);
-				((DraggableItemData)itemData).combinedFrom.Add(list);
+				List<string> parentPair = new List<string>();
+				parentPair.Add(itemInScene.tod.CombinedFrom[i]);
+				parentPair.Add(itemInScene.tod.CombinedFrom[i + 1]);
+				((DraggableItemData)itemData).combinedFrom.Add(parentPair);
 			}
 			
 			if (((DraggableItemData)itemData).combinedFrom.Count > 2)
@@ -1014,20 +1009,19 @@ public class TravelObjectsHandler : MonoBehaviour
 		}
 		
 		currentSceneData.CharactersWithItemsInScene.Clear();
-		foreach (DraggableItemData draggableItemData2 in AllDraggableObjectsInScene)
+		foreach (DraggableItemData draggableItemData in AllDraggableObjectsInScene)
 		{
-			if (draggableItemData2.gameObject.GetComponent<DraggableCharacter>() != null)
+			if (draggableItemData.gameObject.GetComponent<DraggableCharacter>() != null)
 			{
-				foreach (DraggableItemData draggableItemData3 in draggableItemData2.gameObject.GetComponentsInChildren<DraggableItemData>(true))
+				foreach (DraggableItemData childItemData in draggableItemData.gameObject.GetComponentsInChildren<DraggableItemData>(true))
 				{
-					TravelObjectData travelObjectData = CreateTravelObjectDataForItemData(draggableItemData3);
-					currentSceneData.CharactersWithItemsInScene.Add(travelObjectData);
+					currentSceneData.CharactersWithItemsInScene.Add(CreateTravelObjectDataForItemData(childItemData));
 					
-					if (draggableItemData3.gameObject.GetComponent<DraggableCharacter>() != null)
+					if (childItemData.gameObject.GetComponent<DraggableCharacter>() != null)
 					{
-						if (draggableItemData3.gameObject.transform.parent == null || draggableItemData3.gameObject.transform.parent.GetComponent<DraggableCharacter>() == null)
+						if (childItemData.gameObject.transform.parent == null || childItemData.gameObject.transform.parent.GetComponent<DraggableCharacter>() == null)
 						{
-							draggableItemData3.gameObject.transform.parent = sidewalkSurface.transform;
+							childItemData.gameObject.transform.parent = sidewalkSurface.transform;
 						}
 					}
 				}
@@ -1036,16 +1030,16 @@ public class TravelObjectsHandler : MonoBehaviour
 		
 		// This runs before the lists are cleared and rebuilt, so characters are saved as sidewalk
 		// objects, not as draggables of this scene.
-		foreach (TravelObjectData travelObjectData2 in currentSceneData.CharactersWithItemsInScene)
+		foreach (TravelObjectData travelObjectData in currentSceneData.CharactersWithItemsInScene)
 		{
-			if (!AllObjectsInScene.ContainsKey(travelObjectData2.UniqueID))
+			if (!AllObjectsInScene.ContainsKey(travelObjectData.UniqueID))
 			{
-				Debug.LogError("ERROR! " + travelObjectData2.UniqueID + " doesn't exist in AllObjectsInScene");
+				Debug.LogError("ERROR! " + travelObjectData.UniqueID + " doesn't exist in AllObjectsInScene");
 			}
 			else
 			{
-				AllDraggableObjectsInScene.Remove((DraggableItemData)AllObjectsInScene[travelObjectData2.UniqueID].itemData);
-				ObjectsOnSidewalk.Add((DraggableItemData)AllObjectsInScene[travelObjectData2.UniqueID].itemData);
+				AllDraggableObjectsInScene.Remove((DraggableItemData)AllObjectsInScene[travelObjectData.UniqueID].itemData);
+				ObjectsOnSidewalk.Add((DraggableItemData)AllObjectsInScene[travelObjectData.UniqueID].itemData);
 			}
 		}
 		
@@ -1059,14 +1053,12 @@ public class TravelObjectsHandler : MonoBehaviour
 		
 		foreach (DraggableItemData itemData in AllDraggableObjectsInScene)
 		{
-			TravelObjectData item = SaveDataForObject(itemData);
-			currentSceneData.DraggableObjectsInScene.Add(item);
+			currentSceneData.DraggableObjectsInScene.Add(SaveDataForObject(itemData));
 		}
 		
-		foreach (ItemData itemData2 in StaticObjectsInScene)
+		foreach (ItemData itemData in StaticObjectsInScene)
 		{
-			TravelObjectData item = SaveDataForObject(itemData2);
-			currentSceneData.StaticObjectsInScene.Add(item);
+			currentSceneData.StaticObjectsInScene.Add(SaveDataForObject(itemData));
 		}
 		
 		foreach (string key in AddedObjects)
@@ -1077,8 +1069,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			}
 			else
 			{
-				TravelObjectData item = AllObjectsInScene[key].tod;
-				currentSceneData.AddedTravelObjectDatas.Add(item);
+				currentSceneData.AddedTravelObjectDatas.Add(AllObjectsInScene[key].tod);
 			}
 		}
 		
@@ -1092,12 +1083,12 @@ public class TravelObjectsHandler : MonoBehaviour
 		
 		foreach (DraggableItemData itemData in ObjectsOnSidewalk)
 		{
-			TravelObjectData travelObjectData3 = SaveDataForObject(itemData);
+			TravelObjectData travelObjectData = SaveDataForObject(itemData);
 			// Sitting and sleeping are cleared for the sidewalk, so characters arrive standing in
 			// the next scene.
-			travelObjectData3.IsSleeping = false;
-			travelObjectData3.IsSittingDown = false;
-			persistentData.ObjectsOnSidewalk.Add(travelObjectData3);
+			travelObjectData.IsSleeping = false;
+			travelObjectData.IsSittingDown = false;
+			persistentData.ObjectsOnSidewalk.Add(travelObjectData);
 		}
 	}
 	
@@ -1200,10 +1191,10 @@ public class TravelObjectsHandler : MonoBehaviour
 			
 			// Flattens each parent pair into the list in order. For example,
 			// [["A","Park"],["B","Store"]] becomes ["A","Park","B","Store"].
-			foreach (List<string> list in ((DraggableItemData)itemData).combinedFrom)
+			foreach (List<string> parentPair in ((DraggableItemData)itemData).combinedFrom)
 			{
-				tod.CombinedFrom.Add(list[0]);
-				tod.CombinedFrom.Add(list[1]);
+				tod.CombinedFrom.Add(parentPair[0]);
+				tod.CombinedFrom.Add(parentPair[1]);
 			}
 			
 			if (((DraggableItemData)itemData).combinedFrom.Count > 2)
@@ -1237,59 +1228,53 @@ public class TravelObjectsHandler : MonoBehaviour
 		currentSceneData.CharactersWithItemsInScene.Clear();
 		foreach (DraggableItemData draggableItemData in AllDraggableObjectsInScene)
 		{
-			TravelObjectData travelObjectData = CreateTravelObjectDataForItemData(draggableItemData);
-			currentSceneData.DraggableObjectsInScene.Add(travelObjectData);
+			currentSceneData.DraggableObjectsInScene.Add(CreateTravelObjectDataForItemData(draggableItemData));
 			
 			if (draggableItemData.gameObject.GetComponent<DraggableCharacter>() != null)
 			{
 				foreach (DraggableItemData childItemData in draggableItemData.gameObject.GetComponentsInChildren<DraggableItemData>(true))
 				{
-					bool flag = false;
+					bool listedElsewhere = false;
 					foreach (SceneData sceneData in persistentData.SceneDatas)
 					{
-						if (sceneData == currentSceneData)
+						if (sceneData != currentSceneData && sceneData.CharactersWithItemsInScene.Find((TravelObjectData s) => s.UniqueID == childItemData.uniqueID) != null)
 						{
-						}
-						else if (sceneData.CharactersWithItemsInScene.Find((TravelObjectData s) => s.UniqueID == childItemData.uniqueID) != null)
-						{
-							flag = true;
+							listedElsewhere = true;
 							break;
 						}
 					}
 					
 					if (currentSceneData.RemovedTravelObjectDatas.Find((TravelObjectData s) => s.UniqueID == childItemData.uniqueID) != null)
 					{
-						flag = true;
 						continue;
 					}
 					
-					if (flag)
+					if (listedElsewhere)
 					{
 						continue;
 					}
 					
-					TravelObjectData travelObjectData2 = CreateTravelObjectDataForItemData(childItemData);
-					travelObjectData2.OriginalScene = currentSceneData.SceneName;
+					TravelObjectData travelObjectData = CreateTravelObjectDataForItemData(childItemData);
+					travelObjectData.OriginalScene = currentSceneData.SceneName;
 					childItemData.originalScene = currentSceneData.SceneName;
-					currentSceneData.CharactersWithItemsInScene.Add(travelObjectData2);
+					currentSceneData.CharactersWithItemsInScene.Add(travelObjectData);
 				}
 			}
 		}
 		
 		foreach (ItemData item in StaticObjectsInScene)
 		{
-			TravelObjectData travelObjectData3 = CreateTravelObjectDataForItemData(item);
-			currentSceneData.StaticObjectsInScene.Add(travelObjectData3);
+			currentSceneData.StaticObjectsInScene.Add(CreateTravelObjectDataForItemData(item));
 		}
 	}
 	
 	/// <summary>
-	/// The two arrays line up by index: array2[j] is the default accessory of array[j], and "None"
-	/// means no accessory. Both must have the same length and order.
+	/// The two arrays line up by index: defaultAccessories[j] is the default accessory of
+	/// characterNames[j], and "None" means no accessory. Both must have the same length and order.
 	/// </summary>
 	private void CreateInitialDataForObjectsOnSidewalk()
 	{
-		string[] array = new string[]
+		string[] characterNames = new string[]
 		{
 			"Anton",
 			"Baby",
@@ -1316,7 +1301,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			"Mia",
 			"Hisa"
 		};
-		string[] array2 = new string[]
+		string[] defaultAccessories = new string[]
 		{
 			"None",
 			"None",
@@ -1344,7 +1329,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			"IceCream_Hat"
 		};
 		
-		List<string> list = new List<string>(new string[]
+		List<string> accessoriesInHats1 = new List<string>(new string[]
 		{
 			"Bo_FlowerCrown",
 			"Chef_Hat",
@@ -1359,7 +1344,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			"StikkFigga_Hat",
 			"Store_Hat"
 		});
-		List<string> list2 = new List<string>(new string[]
+		List<string> accessoriesInHats2 = new List<string>(new string[]
 		{
 			"Andy_Wig",
 			"Braids_Wig",
@@ -1369,7 +1354,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			"Sherlock_Hat",
 			"Crown"
 		});
-		List<string> list3 = new List<string>(new string[]
+		List<string> accessoriesInHats3 = new List<string>(new string[]
 		{
 			"Beric_Hat",
 			"Floppy_Hat",
@@ -1382,110 +1367,109 @@ public class TravelObjectsHandler : MonoBehaviour
 			"Vera_HairBow"
 		});
 		
-		foreach (string text in array)
+		foreach (string characterName in characterNames)
 		{
 			TravelObjectData travelObjectData = new TravelObjectData();
 			travelObjectData.xPos = 0f;
 			travelObjectData.yPos = 0f;
 			travelObjectData.zPos = 0f;
-			travelObjectData.Name = text;
-			travelObjectData.PrefabPath = "Assets/Resources/Prefabs/Characters/" + text;
-			travelObjectData.TexturePath = "Graphics/Characters/" + text + "_SUFFIX/Character_" + text;
+			travelObjectData.Name = characterName;
+			travelObjectData.PrefabPath = "Assets/Resources/Prefabs/Characters/" + characterName;
+			travelObjectData.TexturePath = "Graphics/Characters/" + characterName + "_SUFFIX/Character_" + characterName;
 			travelObjectData.OriginalScene = "Sidewalk";
-			travelObjectData.UniqueID = "Character_" + text;
+			travelObjectData.UniqueID = "Character_" + characterName;
 			travelObjectData.Parent = "SidewalkSurface";
 			persistentData.ObjectsOnSidewalk.Add(travelObjectData);
 		}
 		
-		for (int j = 0; j < array2.Length; j++)
+		for (int j = 0; j < defaultAccessories.Length; j++)
 		{
-			string text2 = array2[j];
-			if (text2 == "None")
+			string accessoryName = defaultAccessories[j];
+			if (accessoryName == "None")
 			{
 				continue;
 			}
-			string text3 = "Assets/Resources/Prefabs/Accessories/" + text2;
-			TravelObjectData travelObjectData2 = new TravelObjectData();
-			travelObjectData2.xPos = 0f;
-			travelObjectData2.yPos = 0f;
-			travelObjectData2.zPos = 0f;
-			travelObjectData2.Name = text2;
-			travelObjectData2.PrefabPath = text3;
-			travelObjectData2.TexturePath = "Graphics/Accessories/Hats_SUFFIX/";
-			if (list.Contains(text2))
+			TravelObjectData travelObjectData = new TravelObjectData();
+			travelObjectData.xPos = 0f;
+			travelObjectData.yPos = 0f;
+			travelObjectData.zPos = 0f;
+			travelObjectData.Name = accessoryName;
+			travelObjectData.PrefabPath = "Assets/Resources/Prefabs/Accessories/" + accessoryName;
+			travelObjectData.TexturePath = "Graphics/Accessories/Hats_SUFFIX/";
+			if (accessoriesInHats1.Contains(accessoryName))
 			{
-				travelObjectData2.TexturePath += "Hats_1";
+				travelObjectData.TexturePath += "Hats_1";
 			}
-			else if (list2.Contains(text2))
+			else if (accessoriesInHats2.Contains(accessoryName))
 			{
-				travelObjectData2.TexturePath += "Hats_2";
+				travelObjectData.TexturePath += "Hats_2";
 			}
-			else if (list3.Contains(text2))
+			else if (accessoriesInHats3.Contains(accessoryName))
 			{
-				travelObjectData2.TexturePath += "Hats_3";
+				travelObjectData.TexturePath += "Hats_3";
 			}
-			travelObjectData2.UniqueID = "Accessory_" + text2;
-			travelObjectData2.Parent = "Character_" + array[j] + "_Head";
+			travelObjectData.UniqueID = "Accessory_" + accessoryName;
+			travelObjectData.Parent = "Character_" + characterNames[j] + "_Head";
 			// These characters have no Head child, so their hat is attached to Body.
-			if (array[j] == "StikkFigga" || array[j] == "MrWiz" || array[j] == "WoaMiao")
+			if (characterNames[j] == "StikkFigga" || characterNames[j] == "MrWiz" || characterNames[j] == "WoaMiao")
 			{
-				travelObjectData2.Parent = "Character_" + array[j] + "_Body";
+				travelObjectData.Parent = "Character_" + characterNames[j] + "_Body";
 			}
 			// Hats listed here have a home scene, so throwing one away makes it reappear there.
 			// The rest keep a null OriginalScene, and no scene matches it.
-			if (text2 == "Beric_Hat")
+			if (accessoryName == "Beric_Hat")
 			{
-				travelObjectData2.OriginalScene = "PoliceStation";
+				travelObjectData.OriginalScene = "PoliceStation";
 			}
-			if (text2 == "Store_Hat")
+			if (accessoryName == "Store_Hat")
 			{
-				travelObjectData2.OriginalScene = "Store";
+				travelObjectData.OriginalScene = "Store";
 			}
-			if (text2 == "Police_Hat")
+			if (accessoryName == "Police_Hat")
 			{
-				travelObjectData2.OriginalScene = "PoliceStation";
+				travelObjectData.OriginalScene = "PoliceStation";
 			}
-			if (text2 == "Fanna_Hat")
+			if (accessoryName == "Fanna_Hat")
 			{
-				travelObjectData2.OriginalScene = "FamilyHome";
+				travelObjectData.OriginalScene = "FamilyHome";
 			}
-			if (text2 == "Havanna_Hat")
+			if (accessoryName == "Havanna_Hat")
 			{
-				travelObjectData2.OriginalScene = "HavannasRoom";
+				travelObjectData.OriginalScene = "HavannasRoom";
 			}
-			if (text2 == "Kenta_Hat")
+			if (accessoryName == "Kenta_Hat")
 			{
-				travelObjectData2.OriginalScene = "Store";
+				travelObjectData.OriginalScene = "Store";
 			}
-			if (text2 == "LilRiff_Hat")
+			if (accessoryName == "LilRiff_Hat")
 			{
-				travelObjectData2.OriginalScene = "FamilyHome";
+				travelObjectData.OriginalScene = "FamilyHome";
 			}
-			if (text2 == "Maki_Hat")
+			if (accessoryName == "Maki_Hat")
 			{
-				travelObjectData2.OriginalScene = "ParkWithLake";
+				travelObjectData.OriginalScene = "ParkWithLake";
 			}
-			if (text2 == "MrWiz_Hat")
+			if (accessoryName == "MrWiz_Hat")
 			{
-				travelObjectData2.OriginalScene = "PoliceStation";
+				travelObjectData.OriginalScene = "PoliceStation";
 			}
-			if (text2 == "Chef_Hat")
+			if (accessoryName == "Chef_Hat")
 			{
-				travelObjectData2.OriginalScene = "Restaurant";
+				travelObjectData.OriginalScene = "Restaurant";
 			}
-			if (text2 == "StikkFigga_Hat")
+			if (accessoryName == "StikkFigga_Hat")
 			{
-				travelObjectData2.OriginalScene = "HavannasRoom";
+				travelObjectData.OriginalScene = "HavannasRoom";
 			}
-			if (text2 == "Gomez_Hat")
+			if (accessoryName == "Gomez_Hat")
 			{
-				travelObjectData2.OriginalScene = "Restaurant";
+				travelObjectData.OriginalScene = "Restaurant";
 			}
-			if (text2 == "IceCream_Hat")
+			if (accessoryName == "IceCream_Hat")
 			{
-				travelObjectData2.OriginalScene = "ParkWithLake";
+				travelObjectData.OriginalScene = "ParkWithLake";
 			}
-			persistentData.ObjectsOnSidewalk.Add(travelObjectData2);
+			persistentData.ObjectsOnSidewalk.Add(travelObjectData);
 		}
 	}
 	
@@ -1505,8 +1489,8 @@ public class TravelObjectsHandler : MonoBehaviour
 		// Every ItemData in the loaded scene is indexed, including inactive ones only if
 		// FindObjectsOfType returns them. On a duplicate ID the first one found is kept, and the
 		// others are not saved through the dictionary.
-		ItemData[] array = UnityEngine.Object.FindObjectsOfType(typeof(ItemData)) as ItemData[];
-		foreach (ItemData itemData in array)
+		ItemData[] itemDatas = UnityEngine.Object.FindObjectsOfType(typeof(ItemData)) as ItemData[];
+		foreach (ItemData itemData in itemDatas)
 		{
 			if (itemData is DraggableItemData)
 			{
@@ -1588,10 +1572,7 @@ public class TravelObjectsHandler : MonoBehaviour
 			// later visit, that scene would pull the character back from the sidewalk.
 			foreach (SceneData sceneData in persistentData.SceneDatas)
 			{
-				if (sceneData == currentSceneData)
-				{
-				}
-				else if (sceneData.CharactersWithItemsInScene.Find((TravelObjectData s) => s.UniqueID == itemData.uniqueID) != null)
+				if (sceneData != currentSceneData && sceneData.CharactersWithItemsInScene.Find((TravelObjectData s) => s.UniqueID == itemData.uniqueID) != null)
 				{
 					sceneData.CharactersWithItemsInScene.Remove(sceneData.CharactersWithItemsInScene.Find((TravelObjectData s) => s.UniqueID == itemData.uniqueID));
 					if (sceneData.AddedTravelObjectDatas.Find((TravelObjectData s) => s.UniqueID == itemData.uniqueID) != null)
