@@ -959,7 +959,7 @@ public class SurfaceManager : MonoBehaviour {
 			return false;
 		}
 		
-		DraggableItem otherItem = (DraggableItem)(topTransform.gameObject.GetComponent<DraggableItem>());
+		DraggableItem otherItem = topTransform.gameObject.GetComponent<DraggableItem>();
 		
 		if(otherItem == null) {
 			return false;
